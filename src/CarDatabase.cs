@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using UnityEngine;
+using System;
+
+[System.Serializable]
+public class CarDatabase:ScriptableObject
+{
+	/// <summary>
+	/// Serialized in the asset; OnEnable guarantees it is never null.
+	/// </summary>
+	[SerializeField]
+	private List<CarData> _carDatas;
+	
+	public void OnEnable()
+	{
+		if(_carDatas == null)
+			_carDatas = new List<CarData>();
+		
+		// Registers this asset as the global car database when loaded.
+		Database.carDatabase = this;
+	}
+
+	public bool AddCarData(CarData carData)
+	{
+		// Names are matched case-insensitively, so "Van" and "van" count as duplicates.
+		int index = GetCarIndex(carData.name);
+
+		bool exists = (index != -1);
+
+        if (!exists)
+        {
+            _carDatas.Add(carData);
+        }
+        else
+        {
+            Debug.LogWarning("Failed to save, carName already exist in database, pick another");
+        }
+
+		return (!exists);
+	}
+
+	public bool UpdateCarData(string carName, CarData carData)
+	{
+		int index = GetCarIndex(carName);
+		bool updated = (index!= -1);
+		
+		if(updated)
+		{
+			_carDatas[index] = carData;
+		}
+		else
+		{
+            Debug.LogWarning("Failed to update car, no car by the name: " + carName + " in database.");
+		}
+		return updated;
+	}
+
+	private int GetCarIndex(string carName)
+	{
+		int index = -1;
+		for(int i = 0; i < _carDatas.Count; i++)
+		{
+			if(_carDatas[i].name.ToLower().Equals(carName.ToLower()))
+			{
+				index = i;
+				break;
+			}
+		}
+		return index;
+	}
+	
+	public CarData GetRandomCarData()
+	{
+		CarData[] currentDatas = GetAllNonCustomCars();
+		int randomNumber = UnityEngine.Random.Range(0, currentDatas.Length);
+		return currentDatas[randomNumber];
+	}
+
+	private CarData[] GetAllNonCustomCars()
+	{
+		// Assumes exactly four names start with "Custom"; any other count leaves null slots or
+		// overflows the array.
+		CarData[] currentDatas = new CarData[_carDatas.Count-4];
+		int added = 0;
+
+		for(int i = 0; i < _carDatas.Count;i++)
+		{
+			if(!_carDatas[i].name.StartsWith("Custom"))
+			{
+				currentDatas[added] = _carDatas[i];
+				added ++;
+			}
+		}
+
+		return currentDatas;
+	}
+	
+	public CarData[] GetCustomCarData()
+	{
+		// Fixed at four slots; more than four custom cars throws, fewer leaves nulls.
+		CarData[] currentDatas = new CarData[4];
+		
+		int added = 0;
+
+		for(int i = 0; i < _carDatas.Count; i++)
+		{
+			if(_carDatas[i].name.StartsWith("Custom"))
+			{
+				currentDatas[added] = _carDatas[i];
+				added ++;
+			}
+		}
+
+		return currentDatas;
+	}
+
+	public CarData GetCarData(string name)
+	{
+		CarData result = null;
+
+		foreach(CarData cData in _carDatas)
+		{
+			// Case-insensitive; returns null when no name matches.
+			if(name.ToLower().Equals(cData.name.ToLower()))
+			{
+				result = cData;
+				break;
+			}
+		}
+		return result;
+		
+	}
+
+	public string[] ListCarNames()
+	{
+		string[] names = new string[_carDatas.Count];
+		int added = 0;
+		foreach(CarData pData in _carDatas)
+		{
+			names[added] = pData.name;
+			added ++;
+		}
+		
+		return names;
+	}
+	
+}
