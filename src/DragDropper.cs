@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using ZENVEFEN;
 
 public class DragDropper : TouchHandler
 {		

@@ -147,9 +147,9 @@ public class StorePopup : TouchHandler {
 			Destroy(currentProduct);
 		}
 		if(price != -1) {
-			SetObjectAsMyShowCaseSpot(store.CreateProductFromName(g, trueIfYouWant_aProductThatCanBeSeen_ButIsntSold :true, price));
+			SetObjectAsMyShowCaseSpot(store.CreateProductFromName(g, isCarPart :true, price));
 		} else {
-			SetObjectAsMyShowCaseSpot(store.CreateProductFromName(g, trueIfYouWant_aProductThatCanBeSeen_ButIsntSold:false, price));
+			SetObjectAsMyShowCaseSpot(store.CreateProductFromName(g, isCarPart:false, price));
 		}		
 		SetPrice(price);
 		ShowPopUp(boolean);

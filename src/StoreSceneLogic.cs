@@ -55,19 +55,19 @@ public class StoreSceneLogic : MonoBehaviour {
 	
 	void OnTransitionEvent(ZENVEFEN.TransitionStatus type, string fromScene, string toScene) {
 		if(type == ZENVEFEN.TransitionStatus.began) {
-			if(toScene == ZENVEFEN.SceneManager.EXIT_SCENE) {
+			if(toScene == SceneManager.EXIT_SCENE) {
 				EnteringScene();
-			} else if(fromScene == ZENVEFEN.SceneManager.EXIT_SCENE) {
+			} else if(fromScene == SceneManager.EXIT_SCENE) {
 				ExitingScene();
-			} else if(ZENVEFEN.SceneManager.IsPassOverScene(ZENVEFEN.SceneManager.EXIT_SCENE, fromScene, toScene)) {
+			} else if(SceneManager.IsPassOverScene(SceneManager.EXIT_SCENE, fromScene, toScene)) {
 				
 			}
 		} else if(type == ZENVEFEN.TransitionStatus.ended) {
-			if(toScene == ZENVEFEN.SceneManager.EXIT_SCENE) {
+			if(toScene == SceneManager.EXIT_SCENE) {
 				EnteredScene();
-			} else if(fromScene == ZENVEFEN.SceneManager.EXIT_SCENE) {
+			} else if(fromScene == SceneManager.EXIT_SCENE) {
 				ExitedScene();
-			} else if(ZENVEFEN.SceneManager.IsPassOverScene(ZENVEFEN.SceneManager.WASH_SCENE, fromScene, toScene)) {
+			} else if(SceneManager.IsPassOverScene(SceneManager.WASH_SCENE, fromScene, toScene)) {
 				
 			}
 		}		

@@ -6,5 +6,7 @@ namespace ZENVEFEN {
 		public AnimationCurve horizontalTransitionsCar;
 		public AnimationCurve wheelsTransition;
 		public AnimationCurve carVibrateTransition;
+
+		void Awake () { Settings.animationCurves = this; }
 	}
 }

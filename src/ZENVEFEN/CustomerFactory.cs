@@ -9,6 +9,8 @@ namespace ZENVEFEN
     {
         //should be used to pick customers randomly, without picking same one twice, until we run out of pool
         private static RandomPool customerRandomPool = null;
+
+        void Awake() { Settings.customerFactory = this; }
         
         public Customer CreateRandomCustomerFromDatabase()
         {

@@ -283,7 +283,7 @@ namespace ZENVEFEN
 			
 			float duration = 0.3F;
 			
-			Dictionary<string, object> args = new Dictionary<string, object>();
+			Hashtable args = new Hashtable();
 			args.Add("position", startPos);
 			args.Add("time", duration);
 			args.Add("easetype", iTween.EaseType.easeInSine);

@@ -34,7 +34,7 @@ namespace ZENVEFEN {
 		private Transform _colorPickerTransform;
 		private GameObject _paintParent;
 
-		private Dictionary<string, object> _punchHash = iTween.Hash("x", 0.6f, "y", 0.6f, "time", 1.0f);
+		private System.Collections.Hashtable _punchHash = iTween.Hash("x", 0.6f, "y", 0.6f, "time", 1.0f);
 
 		private Dictionary<int, bool> paintingTouches;
 		private Dictionary<int, bool> colorPickingTouches;

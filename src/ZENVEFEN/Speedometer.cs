@@ -96,8 +96,8 @@ namespace ZENVEFEN {
         public void SetScale() {
             PlaceComponent place = GetComponent<PlaceComponent>();
             float factorY = 1, factorX = 1;
-            if(place.alignmentX == Align.Right) factorX = -1;
-            if(place.alignmentY == Align.Bottom) factorY = -1;
+            if(place.alignmentX == AlignmentX.RIGHT) factorX = -1;
+            if(place.alignmentY == AlignmentY.LOWER) factorY = -1;
             
             meterSlice.transform.localRotation = Quaternion.identity;
             transform.localScale = new Vector3(factorX, factorY, 1);

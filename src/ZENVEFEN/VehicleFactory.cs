@@ -11,6 +11,8 @@ namespace ZENVEFEN
 	{
 		static private Vector3 spawnPoint = Vector3.zero;
 
+		void Awake () { Settings.vehicleFactory = this; }
+
 		public Car CreateRandomCarFromDatabase ()
 		{			
 			GameObject carObj = Instantiate (Resources.Load ("CarParts/Car")) as GameObject;
