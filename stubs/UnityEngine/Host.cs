@@ -140,6 +140,12 @@ namespace EngineHost
             return prefab;
         }
 
+        // A clip that a prefab's Animation would have held (the animation art), of that length in seconds.
+        public static void AddAnimationClip(Animation animation, string name, float length)
+        {
+            animation.AddClip(new AnimationClip(name, length), name);
+        }
+
         public static void RegisterScene(string name, Action builder)
         {
             EngineLoop.Scenes[name] = builder;

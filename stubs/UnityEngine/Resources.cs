@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Resources and TextAsset: shipped .txt/.json/.png/.mat files, host prefabs, blank placeholders.
+// Stand-in for the Unity engine's Resources and TextAsset: shipped .txt/.json/.png/.mat/.wav files, host prefabs, blank placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        private static readonly string[] allExtensions = { ".txt", ".json", ".png", ".mat" };
+        private static readonly string[] allExtensions = { ".txt", ".json", ".png", ".mat", ".wav" };
         private static string rootOverride;
 
         // <AppContext.BaseDirectory>/Resources unless the host points elsewhere.
@@ -165,6 +165,10 @@ namespace UnityEngine
             {
                 return new[] { ".json" };
             }
+            if (type == typeof(AudioClip))
+            {
+                return new[] { ".wav" };
+            }
             return new string[0];
         }
 
@@ -221,6 +225,10 @@ namespace UnityEngine
                 {
                     asset = new Material(Shader.Find("Diffuse"));
                 }
+                else if (ext == ".wav")
+                {
+                    asset = new AudioClip(name, WavLength(File.ReadAllBytes(file)));
+                }
             }
             catch (Exception e)
             {
@@ -232,6 +240,18 @@ namespace UnityEngine
                 asset.name = name;
             }
             return asset;
+        }
+
+        // Seconds of a PCM .wav: the data chunk's size over the byte rate; 0 (unknown) when unreadable.
+        private static float WavLength(byte[] wav)
+        {
+            if (wav.Length < 44)
+            {
+                return 0f;
+            }
+            int byteRate = BitConverter.ToInt32(wav, 28);
+            int dataSize = BitConverter.ToInt32(wav, 40);
+            return byteRate > 0 ? (float)dataSize / byteRate : 0f;
         }
 
         private static Object FromPrefab(GameObject prefab, Type type)

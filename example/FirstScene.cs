@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using EngineHost;
+using UnityEngine;
+using ZENVEFEN;
+
+/// <summary>
+/// The engine's part of the start: the objects of the first scene ("MainMenu") with the game's
+/// own components, and the prefabs the start path instantiates. In Unity these come from the
+/// scene file and the project's assets; here the host builds them. No game logic lives here.
+/// </summary>
+public static class FirstScene
+{
+	public const string NAME = "MainMenu";
+
+	// Where GameStateManager puts the camera in the main menu; the menu sits in front of it,
+	// within the 1000 units that the buttons' ray casts reach.
+	static readonly Vector3 CAMERA_POSITION = new Vector3(0, 0, -3000);
+	static readonly Vector3 MENU_POSITION = new Vector3(0, 0, -2500);
+
+	// Every clip the character's controller plays by name.
+	static readonly string[] CHARACTER_CLIPS = new string[]
+	{
+		"EyesLeft", "EyesMiddle", "EyesRight", "CharIdle1", "CharIdle2", "CharIdle3", "CharIdle4",
+		"CharHappy1", "CharHappy2", "CharBye1", "CharBye2", "CharPoked1", "CharPoked2", "CharHi1",
+		"CharFright1", "CharFright2", "CharSurprised1", "CharSurprised2", "CharListening1"
+	};
+
+	/// <summary>Registers the scene and its prefabs, then loads it as the engine loads the first scene.</summary>
+	public static void Load()
+	{
+		RegisterPrefabs();
+		Host.RegisterScene(NAME, Build);
+		Host.LoadScene(NAME);
+	}
+
+	public static void RegisterPrefabs()
+	{
+		GameObject positions = Host.NewPrefab("Character/CharacterPositions");
+		Transform[] anchors = new Transform[9];
+		for (int i = 0; i < anchors.Length; i++)
+		{
+			anchors[i] = Child(positions, "Position" + i).transform;
+		}
+		positions.AddComponent<CharacterPositions>().characterPositions = anchors;
+
+		GameObject loader = Host.NewPrefab("CircleLoader");
+		loader.AddComponent<MeshRenderer>();
+		loader.AddComponent<CircleLoader>();
+	}
+
+	public static void Build()
+	{
+		BuildCamera();
+		BuildGameController();
+		BuildMainMenu();
+		BuildCharacter();
+		BuildCustomerQueue();
+	}
+
+	public static void BuildCamera()
+	{
+		GameObject cameraObject = new GameObject("Main Camera");
+		cameraObject.transform.position = CAMERA_POSITION;
+		cameraObject.AddComponent<Camera>().orthographicSize = 384;
+		cameraObject.AddComponent<DestroyCameraOnLoad>();
+		cameraObject.AddComponent<SoundManager>();
+	}
+
+	public static void BuildGameController()
+	{
+		GameObject controller = new GameObject("_GameController");
+		controller.AddComponent<GameController>();
+		controller.AddComponent<VehicleFactory>();
+		controller.AddComponent<CustomerFactory>();
+		controller.AddComponent<AnimationCurves>();
+	}
+
+	public static void BuildMainMenu()
+	{
+		GameObject menu = new GameObject("MainMenu");
+		menu.transform.position = MENU_POSITION;
+		menu.AddComponent<MainMenuLogic>();
+		Child(menu, "LogoPos").transform.localPosition = new Vector3(0, 200, 0);
+		Button(menu, "StartGameButton", new Vector3(0, -150, 0)).AddComponent<StartGameButton>();
+		Button(menu, "SettingsButton", new Vector3(-450, 300, 0)).AddComponent<SettingsButton>();
+	}
+
+	public static void BuildCharacter()
+	{
+		GameObject characterObject = new GameObject("Character");
+		Character character = characterObject.AddComponent<Character>();
+		character.bodyOutfit = Outfit(characterObject, "Body", 5);
+		character.headAccessories = Outfit(characterObject, "HeadAccessory", 5);
+		character.byxaLOOutfit = Outfit(characterObject, "ByxaLO", 3);
+		character.byxaLUOutfit = Outfit(characterObject, "ByxaLU", 3);
+		character.byxaROOutfit = Outfit(characterObject, "ByxaRO", 3);
+		character.byxaRUOutfit = Outfit(characterObject, "ByxaRU", 3);
+		character.sleeveLOOutfit = Outfit(characterObject, "SleeveLO", 3);
+		character.sleeveROOutfit = Outfit(characterObject, "SleeveRO", 3);
+		character.sleeveLUOutfit = Outfit(characterObject, "SleeveLU", 2);
+		character.sleeveRUOutfit = Outfit(characterObject, "SleeveRU", 2);
+		character.hatSymbols = Outfit(characterObject, "HatSymbol", 2);
+		character.eyeLeftAnimator = Animator(characterObject, "EyeL");
+		character.eyeRightAnimator = Animator(characterObject, "EyeR");
+		character.mouthAnimator = Animator(characterObject, "Mouth");
+
+		GameObject animations = Child(characterObject, "Animations");
+		animations.AddComponent<AnimationController>();
+		Animation animation = Child(animations, "ControllerMain").AddComponent<Animation>();
+		foreach (string clip in CHARACTER_CLIPS)
+		{
+			Host.AddAnimationClip(animation, clip, 1f);
+		}
+	}
+
+	// Three slots outside the garage, the first in front.
+	public static void BuildCustomerQueue()
+	{
+		GameObject queue = new GameObject("CustomerQueue");
+		Transform[] slots = new Transform[3];
+		for (int i = 0; i < slots.Length; i++)
+		{
+			slots[i] = Child(queue, "Slot" + (i + 1)).transform;
+			slots[i].localPosition = new Vector3(-1700 - 700 * i, -125, 0);
+		}
+		queue.AddComponent<CustomerQueue>().positions = slots;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		child.transform.localPosition = Vector3.zero;
+		return child;
+	}
+
+	static GameObject Button(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject button = Child(parent, name);
+		button.transform.localPosition = localPosition;
+		button.transform.localScale = new Vector3(200, 100, 1);
+		button.AddComponent<BoxCollider>();
+		return button;
+	}
+
+	static GameObject[] Outfit(GameObject character, string name, int count)
+	{
+		List<GameObject> items = new List<GameObject>();
+		for (int i = 0; i < count; i++)
+		{
+			items.Add(Child(character, name + (i + 1)));
+		}
+		return items.ToArray();
+	}
+
+	static ObjectAnimator Animator(GameObject character, string name)
+	{
+		ObjectAnimator animator = Child(character, name).AddComponent<ObjectAnimator>();
+		animator.animatorIdentifier = name;
+		animator.defaultFrameName = "";
+		return animator;
+	}
+}
