@@ -1,0 +1,581 @@
+using System;
+using EngineHost;
+using UnityEngine;
+using ZENVEFEN;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The objects and prefabs that the Unity scenes and prefab files would have held, built with
+	/// the host API, only as far as the game's code looks them up. Art (meshes, sprites) is left
+	/// out; a collider or renderer is added only where the code reads or raycasts it.
+	///
+	/// Layout (world units, camera orthographic size 384 on a 1024x768 screen, so one screen pixel
+	/// is one unit): the garage camera at (0, 0, -500), scene N of SceneManager.HORIZONTAL_SCENES
+	/// at x = N * 1700 under "Scenes", the car in the garage at (0, -125, 0), the navigator menu
+	/// at the bottom in front of everything else.
+	/// </summary>
+	public static class Scaffold
+	{
+		public const float CAMERA_Z = -500f;
+		public const float CAMERA_SIZE = 384f;
+
+		/// <summary>The lowered navigator menu's position (it starts raised 130 above).</summary>
+		public static readonly Vector3 NAVIGATOR_DOWN_POSITION = new Vector3(0, -320, -100);
+
+		/// <summary>Where the entrance door handle rests in the entry scene.</summary>
+		public static readonly Vector3 DOOR_HANDLE_POSITION = new Vector3(420, -150, -60);
+
+		/// <summary>
+		/// The garage's "Game" scene: registers it with every prefab it needs (car, customer,
+		/// bubbles, exit scene, character positions), loads it and runs a few frames so every
+		/// Start has run and the queue is full. The first scene's persistent objects (camera,
+		/// _GameController, Character) are built too, as the game was started straight in the
+		/// garage (GameStateManager then starts in Garage).
+		/// </summary>
+		public static Garage LoadGarage()
+		{
+			RegisterGaragePrefabs();
+			Garage garage = new Garage();
+			Host.RegisterScene("Game", () => BuildGarageScene(garage));
+			Host.LoadScene("Game");
+			Host.Frames(3);
+			return garage;
+		}
+
+		/// <summary>
+		/// Every prefab the garage and its customer cycle load: car, parts, wheels, customer,
+		/// issue bubbles, the exit scene with the till, the character positions, the coin.
+		/// </summary>
+		public static void RegisterGaragePrefabs()
+		{
+			RegisterCarPrefabs();
+			RegisterCustomerPrefabs();
+			RegisterIssueBubblePrefabs();
+			RegisterExitScenePrefab();
+			RegisterCharacterPositionsPrefab();
+			RegisterPaymentPrefabs();
+		}
+
+		#region The "Game" scene
+
+		private static void BuildGarageScene(Garage garage)
+		{
+			// The first scene's objects (camera, _GameController, Character) stay when the game
+			// comes from the main menu; they are made here only when missing.
+			if (Settings.mainCamera == null)
+			{
+				garage.camera = BuildCamera();
+			}
+			else
+			{
+				garage.camera = Settings.mainCamera;
+			}
+
+			// _SceneManager with the children that SceneManager.Awake/Start look up. Its
+			// components come after the children, since Awake already reads them.
+			GameObject sceneManagerObject = new GameObject(SceneManager.SCENE_MANAGER_NAME);
+			GameObject scenes = Child(sceneManagerObject, "Scenes");
+			Child(sceneManagerObject, "PumpsGroup");
+			GameObject gui = Child(sceneManagerObject, "GUI");
+			garage.navigatorMenu = BuildNavigatorMenu(sceneManagerObject);
+
+			// The background that SceneManager.PrepareHorizontalBackground finds by name.
+			new GameObject("_BackgroundHorizontal");
+
+			// The entry scene's content is part of the Game scene (EntrySceneLogic.enterSceneObj
+			// is set in the scene); the exit scene is built from its prefab on first entry.
+			GameObject entryScene = Child(scenes, "EntryScene");
+			GameObject entranceDoor = Child(entryScene, "EntranceDoor", new Vector3(0, 0, 10));
+			garage.entranceDoor = entranceDoor.AddComponent<GarageDoor>();
+			garage.entranceDoor.doorType = DoorType.Entrance;
+			garage.entranceHandle = BuildDoorHandle(entryScene, "EntranceDoorHandle", DOOR_HANDLE_POSITION);
+
+			// The line of waiting cars, left of the entry scene: slot 0 is the front.
+			GameObject queueObject = Child(scenes, "CustomerQueue");
+			CustomerQueue queue = queueObject.AddComponent<CustomerQueue>();
+			queue.positions = new Transform[3];
+			for (int i = 0; i < queue.positions.Length; i++)
+			{
+				queue.positions[i] = Child(queueObject, "Slot" + i, new Vector3(-900 - 500 * i, -125, 0)).transform;
+			}
+			garage.customerQueue = queue;
+
+			// The home button in the garage's GUI, top left.
+			GameObject homeButton = Child(gui, "HomeButton", new Vector3(-450, 320, -100));
+			AddBox(homeButton, new Vector3(60, 60, 10));
+			garage.homeButton = homeButton.AddComponent<HomeButton>();
+
+			// The scene's controller object: the game controller (unless the first scene made
+			// it), the factories and curves that register in Settings, and the scene logics.
+			GameObject controllerObject = GameObject.Find("_GameController");
+			if (controllerObject == null)
+			{
+				controllerObject = new GameObject("_GameController");
+				controllerObject.AddComponent<GameController>();
+			}
+			garage.gameController = controllerObject.GetComponent<GameController>();
+			controllerObject.AddComponent<VehicleFactory>();
+			controllerObject.AddComponent<CustomerFactory>();
+			// The scene's ease curves are scene data the stand-in cannot build; left null, the
+			// tweens ease linearly.
+			controllerObject.AddComponent<AnimationCurves>();
+			EntrySceneLogic entryLogic = controllerObject.AddComponent<EntrySceneLogic>();
+			entryLogic.enterSceneObj = entryScene;
+			controllerObject.AddComponent<ExitSceneLogic>();
+
+			sceneManagerObject.AddComponent<SceneManager>();
+
+			if (Settings.character == null)
+			{
+				garage.character = BuildCharacter();
+			}
+			else
+			{
+				garage.character = Settings.character;
+			}
+		}
+
+		/// <summary>
+		/// The persistent main camera (DestroyCameraOnLoad keeps it) with the SoundManager.
+		/// </summary>
+		public static Camera BuildCamera()
+		{
+			GameObject cameraObject = new GameObject("Main Camera");
+			cameraObject.transform.position = new Vector3(0, 0, CAMERA_Z);
+			Camera camera = cameraObject.AddComponent<Camera>();
+			camera.orthographicSize = CAMERA_SIZE;
+			cameraObject.AddComponent<DestroyCameraOnLoad>();
+			cameraObject.AddComponent<SoundManager>();
+			return camera;
+		}
+
+		/// <summary>
+		/// _NavigatorMenu: Icons/Button0..7 and Icons/ButtonEngine with colliders (a row at the
+		/// bottom), Highlight/Button0..7 and Highlight/ButtonEngine.
+		/// </summary>
+		private static NavigatorMenu BuildNavigatorMenu(GameObject sceneManagerObject)
+		{
+			GameObject menu = Child(sceneManagerObject, "_NavigatorMenu", NAVIGATOR_DOWN_POSITION);
+			GameObject icons = Child(menu, "Icons");
+			GameObject highlight = Child(menu, "Highlight");
+			int count = SceneManager.HORIZONTAL_SCENES.Length;
+			for (int i = 0; i <= count; i++)
+			{
+				string name = i < count ? "Button" + i : "ButtonEngine";
+				Vector3 position = new Vector3(-450 + 100 * i, 0, 0);
+				AddBox(Child(icons, name, position), new Vector3(80, 80, 10));
+				Child(highlight, name, position);
+			}
+			return menu.AddComponent<NavigatorMenu>();
+		}
+
+		/// <summary>
+		/// A door handle (DoorOpener with a collider and the nudge Animation in a child) beside
+		/// the door that it opens; the opener finds the door among its parent's children.
+		/// </summary>
+		private static DoorOpener BuildDoorHandle(GameObject parent, string name, Vector3 localPosition)
+		{
+			GameObject handle = Child(parent, name, localPosition);
+			AddBox(handle, new Vector3(60, 60, 10));
+			Child(handle, "HandleAnimation").AddComponent<Animation>();
+			return handle.AddComponent<DoorOpener>();
+		}
+
+		/// <summary>
+		/// The Character with what it reads: a collider for pokes, its AnimationController with
+		/// the ControllerMain Animation holding its clips, eye and mouth animators, and the outfit
+		/// groups (5 bodies and head items, 3 trousers and upper sleeves, 2 lower sleeves and hat
+		/// symbols).
+		/// </summary>
+		public static Character BuildCharacter()
+		{
+			GameObject characterObject = new GameObject("Character");
+			AddBox(characterObject, new Vector3(100, 200, 10));
+
+			GameObject controllerMain = Child(characterObject, "ControllerMain");
+			Animation animation = controllerMain.AddComponent<Animation>();
+			foreach (string clip in new[] {
+				"CharHappy1", "CharHappy2", "CharBye1", "CharBye2", "CharPoked1", "CharPoked2", "CharHi1",
+				"CharFright1", "CharFright2", "CharIdle1", "CharIdle2", "CharIdle3", "CharIdle4",
+				"CharSurprised1", "CharSurprised2", "EyesLeft", "EyesMiddle", "EyesRight", "CharListening1" })
+			{
+				Host.AddAnimationClip(animation, clip, 1f);
+			}
+			characterObject.AddComponent<AnimationController>();
+
+			Character character = characterObject.AddComponent<Character>();
+			character.eyeLeftAnimator = Animator(characterObject, "EyeL", "x1");
+			character.eyeRightAnimator = Animator(characterObject, "EyeR", "x1");
+			character.mouthAnimator = Animator(characterObject, "Mouth", "x1");
+			character.bodyOutfit = Outfit(characterObject, "Body", 5);
+			character.headAccessories = Outfit(characterObject, "Head", 5);
+			character.byxaLOOutfit = Outfit(characterObject, "ByxaLO", 3);
+			character.byxaROOutfit = Outfit(characterObject, "ByxaRO", 3);
+			character.byxaLUOutfit = Outfit(characterObject, "ByxaLU", 3);
+			character.byxaRUOutfit = Outfit(characterObject, "ByxaRU", 3);
+			character.sleeveLOOutfit = Outfit(characterObject, "SleeveLO", 3);
+			character.sleeveROOutfit = Outfit(characterObject, "SleeveRO", 3);
+			character.sleeveLUOutfit = Outfit(characterObject, "SleeveLU", 2);
+			character.sleeveRUOutfit = Outfit(characterObject, "SleeveRU", 2);
+			character.hatSymbols = Outfit(characterObject, "HatSymbol", 2);
+			return character;
+		}
+
+		private static ObjectAnimator Animator(GameObject parent, string name, string defaultFrame)
+		{
+			GameObject animated = Child(parent, name);
+			Child(animated, defaultFrame);
+			ObjectAnimator animator = animated.AddComponent<ObjectAnimator>();
+			animator.animatorIdentifier = name;
+			animator.defaultFrameName = defaultFrame;
+			return animator;
+		}
+
+		private static GameObject[] Outfit(GameObject parent, string group, int count)
+		{
+			GameObject groupObject = Child(parent, group);
+			GameObject[] items = new GameObject[count];
+			for (int i = 0; i < count; i++)
+			{
+				items[i] = Child(groupObject, group + i);
+			}
+			return items;
+		}
+
+		#endregion
+
+		#region Prefabs
+
+		/// <summary>
+		/// Character/CharacterPositions: one anchor per scene (main menu, then the eight garage
+		/// scenes), each at the same spot of its scene; ApplySceneOffsets moves them by the
+		/// scene offsets.
+		/// </summary>
+		public static void RegisterCharacterPositionsPrefab()
+		{
+			GameObject prefab = Host.NewPrefab("Character/CharacterPositions");
+			string[] anchors = new string[SceneManager.HORIZONTAL_SCENES.Length + 1];
+			anchors[0] = "MainMenu";
+			Array.Copy(SceneManager.HORIZONTAL_SCENES, 0, anchors, 1, SceneManager.HORIZONTAL_SCENES.Length);
+			Transform[] positions = new Transform[anchors.Length];
+			for (int i = 0; i < anchors.Length; i++)
+			{
+				positions[i] = Child(prefab, anchors[i], new Vector3(-300, -150, -20)).transform;
+			}
+			prefab.AddComponent<CharacterPositions>().characterPositions = positions;
+		}
+
+		/// <summary>
+		/// CarParts/Car: the Car with BaseLine (collider) / frame / Group / BackWheel|FrontWheel
+		/// (the wheel spots), BaseLine/DirtGroup (the wash area's collider) and Shadow; the foam
+		/// particle system it adds; each part prefab named in the CarDatabase
+		/// (CarParts/Fronts|Middles|Backs/&lt;name&gt;: CarPart, CarPartHelper, collider, a "Fuel"
+		/// spot on backs) and wheel (CarParts/Wheels/&lt;name&gt;: Wheel, sphere collider,
+		/// Rubber1); the fuel and socket caps (Opened/Closed).
+		/// </summary>
+		public static void RegisterCarPrefabs()
+		{
+			GameObject car = Host.NewPrefab("CarParts/Car", "Car");
+			GameObject baseLine = Child(car, "BaseLine");
+			AddBox(baseLine, new Vector3(500, 150, 10));
+			GameObject frame = Child(baseLine, "frame");
+			GameObject group = Child(frame, "Group");
+			Child(group, "BackWheel", new Vector3(-170, -60, 0));
+			Child(group, "FrontWheel", new Vector3(170, -60, 0));
+			AddBox(Child(baseLine, "DirtGroup"), new Vector3(500, 200, 10));
+			Child(car, "Shadow");
+			car.AddComponent<Car>();
+
+			Host.NewPrefab("Wash/Particle/FoamParticleSystem").AddComponent<ParticleSystem>();
+
+			CarDatabase database = (CarDatabase)Resources.Load(GameController.CAR_DATABASE_PATH, typeof(CarDatabase));
+			foreach (string carName in database.ListCarNames())
+			{
+				CarData data = database.GetCarData(carName);
+				RegisterCarPart("Fronts", data.frontPrefab, new Vector3(150, 20, 0));
+				RegisterCarPart("Middles", data.middlePrefab, new Vector3(0, 40, 0));
+				RegisterCarPart("Backs", data.backPrefab, new Vector3(-150, 20, 0));
+				RegisterWheel(data.frontWheelPrefab);
+				RegisterWheel(data.backWheelPrefab);
+			}
+
+			foreach (string cap in new[] { "CarParts/FuelCap", "CarParts/SocketCap" })
+			{
+				GameObject capPrefab = Host.NewPrefab(cap);
+				Child(capPrefab, "Opened");
+				Child(capPrefab, "Closed");
+				capPrefab.AddComponent<FuelCap>();
+			}
+		}
+
+		private static void RegisterCarPart(string folder, string name, Vector3 positionOnCar)
+		{
+			if (name == null || name == "None")
+			{
+				return;
+			}
+			GameObject part = Host.NewPrefab("CarParts/" + folder + "/" + name);
+			part.transform.localPosition = positionOnCar;
+			if (folder == "Backs")
+			{
+				Child(part, "Fuel", new Vector3(-80, 30, 0));
+			}
+			AddBox(part, new Vector3(180, 120, 10));
+			part.AddComponent<CarPartHelper>().bodyRageSplines = new RageSpline[0];
+			part.AddComponent<CarPart>();
+		}
+
+		private static void RegisterWheel(string name)
+		{
+			GameObject wheel = Host.NewPrefab("CarParts/Wheels/" + name);
+			Child(wheel, "Rubber1");
+			wheel.AddComponent<SphereCollider>().radius = 40;
+			wheel.AddComponent<Wheel>();
+		}
+
+		/// <summary>
+		/// The customer's parts: Customer/Body (hands with arm, hand, finger and thumb joints,
+		/// legs, Cloth/BasicT-Shirt and BasicSkirt), Customer/Head (FaceGroup), every face part
+		/// that the CustomerDatabase names (eyes with EyeGroupL|R / x1 / PupilL|R, eyebrows with
+		/// EyeBrowL|R), and Customer/_Controllers: the rig of constraints that the
+		/// CustomerControllerHelper lists, with the ControllerMain Animation and its reaction
+		/// clips.
+		/// </summary>
+		public static void RegisterCustomerPrefabs()
+		{
+			GameObject body = Host.NewPrefab("Customer/Body");
+			foreach (string side in new[] { "L", "R" })
+			{
+				GameObject hand = Child(body, "Hand" + side);
+				GameObject joint = Child(hand, "UpperArm" + side + "/LowerArm" + side + "/Hand" + side);
+				string fingers = side == "L" ? "Q4" : "Q14";
+				for (int i = 1; i <= 3; i++)
+				{
+					Child(joint, fingers + "/Finger" + i + side);
+				}
+				Child(joint, "Thumb" + side);
+				Child(body, "Leg" + side + "/LowerLeg" + side);
+			}
+			Child(body, "Cloth/BasicT-Shirt");
+			Child(body, "Cloth/BasicSkirt");
+
+			Child(Host.NewPrefab("Customer/Head"), "FaceGroup");
+
+			CustomerDatabase database = (CustomerDatabase)Resources.Load(GameController.CUSTOMER_DATABASE_PATH, typeof(CustomerDatabase));
+			for (int i = 0; i < database.GetNrofCustomers(); i++)
+			{
+				CustomerData data = database.GetCustomerData(i);
+				GameObject eyes = Host.NewPrefab("Customer/Eyes/" + data.eyesPrefab);
+				Child(eyes, "EyeGroupL/x1/PupilL");
+				Child(eyes, "EyeGroupR/x1/PupilR");
+				GameObject eyeBrows = Host.NewPrefab("Customer/EyeBrow/" + data.eyeBrowsPrefab);
+				Child(eyeBrows, "EyeBrowL");
+				Child(eyeBrows, "EyeBrowR");
+				Host.NewPrefab("Customer/HeadAccessories/" + data.headAccessoriesPrefab);
+				Host.NewPrefab("Customer/Mouth/" + data.mouthPrefab);
+				Host.NewPrefab("Customer/Nose/" + data.nosePrefab);
+				OptionalPrefab("Customer/EarRings/", data.earRingsPrefab);
+				OptionalPrefab("Customer/Glasses/", data.glassesPrefab);
+				OptionalPrefab("Customer/NeckAccessories/", data.neckAccessoriesPrefab);
+			}
+
+			GameObject controllers = Host.NewPrefab("Customer/_Controllers");
+			GameObject controllerMain = Child(controllers, "ControllerMain");
+			Animation animation = controllerMain.AddComponent<Animation>();
+			foreach (string clip in new[] { "Happy01", "Happy02", "Angry01", "Fright01", "Suprised01", "Complain01" })
+			{
+				Host.AddAnimationClip(animation, clip, 1f);
+			}
+			CustomerControllerHelper helper = controllers.AddComponent<CustomerControllerHelper>();
+			// One constraint object per follower field of the helper.
+			foreach (System.Reflection.FieldInfo field in typeof(CustomerControllerHelper).GetFields())
+			{
+				if (field.FieldType == typeof(RageConstraint))
+				{
+					GameObject constraintObject = field.Name == "main" ? controllerMain : Child(controllerMain, "Controller_" + field.Name);
+					field.SetValue(helper, constraintObject.AddComponent<RageConstraint>());
+				}
+			}
+		}
+
+		private static void OptionalPrefab(string folder, string name)
+		{
+			if (name != null && name != "None")
+			{
+				Host.NewPrefab(folder + name);
+			}
+		}
+
+		/// <summary>
+		/// IssueBubbles/IssueBubble&lt;MajorIssueType&gt; (and the OutOfGasoline/OutOfPower
+		/// variants of OutOfPowerOrGassoling): the IssueBubble with its collider, Bubbla with the
+		/// body and tail splines and &lt;Path1&gt;, IssueIcon (where coins start) and AddOnSpot.
+		/// Each prefab holds its own issue type (IssueManager.ShowCustomerMajorIssues does not set
+		/// it) and its own spot above the car, so that the bubbles of one car stand apart.
+		/// </summary>
+		public static void RegisterIssueBubblePrefabs()
+		{
+			foreach (MajorIssueType type in Enum.GetValues(typeof(MajorIssueType)))
+			{
+				Vector3 spot = new Vector3(-300 + 100 * (int)type, 300, -50);
+				if (type == MajorIssueType.OutOfPowerOrGassoling)
+				{
+					RegisterIssueBubble("IssueBubbleOutOfGasoline", type, spot);
+					RegisterIssueBubble("IssueBubbleOutOfPower", type, spot);
+				}
+				RegisterIssueBubble("IssueBubble" + type, type, spot);
+			}
+		}
+
+		private static void RegisterIssueBubble(string name, MajorIssueType type, Vector3 spot)
+		{
+			GameObject bubble = Host.NewPrefab("IssueBubbles/" + name);
+			bubble.transform.localPosition = spot;
+			Child(bubble, "Bubbla/BubbleSplineBody").AddComponent<RageSpline>();
+			Child(bubble, "Bubbla/BubbleSplineTail").AddComponent<RageSpline>();
+			Child(bubble, "Bubbla/<Path1>");
+			Child(bubble, "IssueIcon");
+			Child(bubble, "AddOnSpot");
+			AddBox(bubble, new Vector3(80, 80, 10));
+			bubble.AddComponent<IssueBubble>().issue = type;
+		}
+
+		/// <summary>
+		/// DynamicScenes/ExitScenePrefab: the exit door and its handle, and the till: Register
+		/// with Payment and Heartometer (Numbers/nr1..nr5 text) beside KassaLada with its
+		/// moneyCompartment where the coins land.
+		/// </summary>
+		public static void RegisterExitScenePrefab()
+		{
+			GameObject exitScene = Host.NewPrefab("DynamicScenes/ExitScenePrefab", "ExitScenePrefab");
+			GameObject exitDoor = Child(exitScene, "ExitDoor", new Vector3(0, 0, 10));
+			exitDoor.AddComponent<GarageDoor>().doorType = DoorType.Exit;
+			BuildDoorHandle(exitScene, "ExitDoorHandle", DOOR_HANDLE_POSITION);
+
+			GameObject till = Child(exitScene, "Till", new Vector3(-300, -250, -50));
+			GameObject kassaLada = Child(till, "KassaLada");
+			kassaLada.AddComponent<MeshRenderer>();
+			Child(kassaLada, "moneyCompartment", new Vector3(0, -20, 0));
+			GameObject register = Child(till, "Register", new Vector3(0, 80, 0));
+			for (int i = 1; i <= 5; i++)
+			{
+				GameObject digit = Child(register, "Numbers/nr" + i, new Vector3(-40 + 20 * i, 0, 0));
+				digit.AddComponent<MeshRenderer>();
+				digit.AddComponent<TextMesh>();
+			}
+			register.AddComponent<Payment>();
+			register.AddComponent<Heartometer>();
+		}
+
+		/// <summary>Payment/mynt1 and mynt2: a coin whose first child sways and has a renderer.</summary>
+		public static void RegisterPaymentPrefabs()
+		{
+			foreach (string coin in new[] { "Payment/mynt1", "Payment/mynt2" })
+			{
+				Child(Host.NewPrefab(coin), "Coin").AddComponent<MeshRenderer>();
+			}
+		}
+
+		#endregion
+
+		#region Playing
+
+		/// <summary>
+		/// Lets the first car of the queue into the garage the way the player does: drags the
+		/// entrance door handle up and lets go, then runs until the drive-in has ended (the
+		/// issues are told and EndedUninterruptableRoutine has been raised). Returns the car.
+		/// The garage must show the entry scene.
+		/// </summary>
+		public static Car LetCustomerIn(Garage garage)
+		{
+			DragUp(garage.entranceHandle.gameObject, 200);
+			Host.Run(CarDriveInSeconds);
+			return Settings.currentCar;
+		}
+
+		/// <summary>
+		/// Enough for the drive-in (0.5 s delay + 2 s drive), up to three bubbles told one second
+		/// apart, and the navigator menu sliding down (1 s).
+		/// </summary>
+		public const float CarDriveInSeconds = 8f;
+
+		/// <summary>Drags an object up by that many screen pixels with finger 0, then lets go.</summary>
+		public static void DragUp(GameObject target, float pixels)
+		{
+			Vector2 from = ScreenOf(target);
+			Host.Drag(0, from, new Vector2(from.x, from.y + pixels));
+		}
+
+		/// <summary>Taps a navigator icon ("Button3", "ButtonEngine").</summary>
+		public static void TapIcon(Garage garage, string iconName)
+		{
+			Host.Tap(ScreenOf(garage.navigatorMenu.transform.Find("Icons/" + iconName).gameObject));
+		}
+
+		public static Vector2 ScreenOf(GameObject target)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
+			return new Vector2(p.x, p.y);
+		}
+
+		/// <summary>
+		/// Moves to a horizontal scene through its navigator icon and runs until the transition
+		/// has ended (0.5 s delay + 2 s slide).
+		/// </summary>
+		public static void GoToScene(Garage garage, string sceneName)
+		{
+			TapIcon(garage, "Button" + SceneManager.GetHorizontalSceneIndex(sceneName));
+			Host.Run(3f);
+		}
+
+		#endregion
+
+		#region Building blocks
+
+		/// <summary>
+		/// Creates the child (or the chain of children for a path "A/B/C", reusing existing ones)
+		/// under parent; the last one gets the local position. Works for prefabs and scene objects.
+		/// </summary>
+		public static GameObject Child(GameObject parent, string path, Vector3 localPosition = default(Vector3))
+		{
+			Transform current = parent.transform;
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = current.Find(name);
+				if (next == null)
+				{
+					GameObject child = new GameObject(name);
+					child.transform.parent = current;
+					child.transform.localPosition = Vector3.zero;
+					next = child.transform;
+				}
+				current = next;
+			}
+			current.localPosition = localPosition;
+			return current.gameObject;
+		}
+
+		public static BoxCollider AddBox(GameObject target, Vector3 size)
+		{
+			BoxCollider box = target.AddComponent<BoxCollider>();
+			box.size = size;
+			return box;
+		}
+
+		#endregion
+	}
+
+	/// <summary>The garage's objects that tests reach for.</summary>
+	public class Garage
+	{
+		public Camera camera;
+		public GameController gameController;
+		public NavigatorMenu navigatorMenu;
+		public CustomerQueue customerQueue;
+		public GarageDoor entranceDoor;
+		public DoorOpener entranceHandle;
+		public HomeButton homeButton;
+		public Character character;
+	}
+}
