@@ -46,6 +46,10 @@ public static class FirstScene
 		GameObject loader = Host.NewPrefab("CircleLoader");
 		loader.AddComponent<MeshRenderer>();
 		loader.AddComponent<CircleLoader>();
+
+		// The queue on the menu builds its cars from these.
+		CarPrefabs.RegisterCarPrefabs();
+		CarPrefabs.RegisterCustomerPrefabs();
 	}
 
 	public static void Build()
@@ -72,7 +76,20 @@ public static class FirstScene
 		controller.AddComponent<GameController>();
 		controller.AddComponent<VehicleFactory>();
 		controller.AddComponent<CustomerFactory>();
-		controller.AddComponent<AnimationCurves>();
+		AddCurves(controller);
+	}
+
+	/// <summary>
+	/// The ease curves that the scene set on AnimationCurves: the scenes and wheels ease in and out,
+	/// the car trails the camera and comes back, the body shakes up and down again.
+	/// </summary>
+	public static void AddCurves(GameObject controller)
+	{
+		AnimationCurves curves = controller.AddComponent<AnimationCurves>();
+		curves.horizontalTransitions = Host.Curve(0, 0, 1, 1);
+		curves.wheelsTransition = Host.Curve(0, 0, 1, 1);
+		curves.horizontalTransitionsCar = Host.Curve(0, 0, 0.5f, 1, 1, 0);
+		curves.carVibrateTransition = Host.Curve(0, 0, 0.5f, 1, 1, 0);
 	}
 
 	public static void BuildMainMenu()

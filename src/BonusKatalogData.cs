@@ -42,10 +42,11 @@ public class BonusKatalogData : ScriptableObject
         if (currentProductData == null)
         {
             currentProductData = productsMatrixLegacy();
-            // A fresh save starts with this balance and it is written straight away, so every
-            // later launch loads it from PlayerPrefs.
+            // A fresh save starts with this balance and it is written straight away with the
+            // marker that LoadIfNeverSaved checks, so every later launch loads it from PlayerPrefs.
             hearts = 999999999;
             unlockedItems = 0;
+            PlayerPrefs.SetInt(BONUSKATALOG_DATA_KEY, 12);
             SaveDataToPlayerPrefs();
             SaveMoneyTpPlayerPrefs();
         }

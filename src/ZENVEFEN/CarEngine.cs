@@ -122,11 +122,12 @@ namespace ZENVEFEN
 				print("SetEngine " + _name);
 			}
 
-            // Lets the car react to a switch between combustion and electric, for example by
-            // choosing which cap to add.
-            if (Settings.currentCar != null)
+            // Lets this engine's car react to a switch between combustion and electric, for
+            // example by choosing which cap to add.
+            Car car = GetComponent<Car>();
+            if (car != null)
             {
-                Settings.currentCar.OnEngineTypeChanged(engineType);
+                car.OnEngineTypeChanged(engineType);
             }
 		}
 		

@@ -146,6 +146,17 @@ namespace EngineHost
             animation.AddClip(new AnimationClip(name, length), name);
         }
 
+        // A curve that a scene's component would have held (inspector data): time, value pairs with flat tangents.
+        public static AnimationCurve Curve(params float[] timesAndValues)
+        {
+            Keyframe[] keys = new Keyframe[timesAndValues.Length / 2];
+            for (int i = 0; i < keys.Length; i++)
+            {
+                keys[i] = new Keyframe(timesAndValues[2 * i], timesAndValues[2 * i + 1]);
+            }
+            return new AnimationCurve(keys);
+        }
+
         public static void RegisterScene(string name, Action builder)
         {
             EngineLoop.Scenes[name] = builder;
