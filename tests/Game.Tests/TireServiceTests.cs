@@ -334,11 +334,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PumpingTheBackTyreIntoTheRightBandFixesTheBackIssueOnly()
+		public void PumpingTheBackTyreIntoTheRightBandFixesTheBackIssueOnlyThenPleases()
 		{
 			Car car = LoadTireScene();
 			Wheel back = WheelOn(car, CarPartType.Back);
 			Wheel front = WheelOn(car, CarPartType.Front);
+			List<CustomerReactionEvent> reactions = new List<CustomerReactionEvent>();
+			GameController.onCustomerReactionEvent += (reaction, delay) => reactions.Add(reaction);
 
 			HoldPumpTipAt(WheelSpot(car, CarPartType.Back));
 			Assert.True(PumpUntil(back, InBand));
@@ -347,6 +349,15 @@ namespace Game.Tests
 			Assert.False(IssueManager.IsThisAnIssue(IssueType.UnevenAirPreasureBack));
 			Assert.True(IssueManager.IsThisAnIssue(IssueType.UnevenAirPressureFront));
 			Assert.Equal(0f, front.GetInflationRate(), 3);
+
+			// Docked and released again before the meter is up: still right, nothing left to fix.
+			Host.Run(1f);
+			reactions.Clear();
+			HoldPumpTipAt(WheelSpot(car, CarPartType.Back));
+			Release(WheelSpot(car, CarPartType.Back));
+
+			Assert.True(back.IsAirPressureInNormalRange());
+			Assert.Equal(new[] { CustomerReactionEvent.Happy }, reactions);
 		}
 
 		[Fact]
