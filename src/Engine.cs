@@ -983,6 +983,8 @@ public class Engine : MonoBehaviour {
         FadeScreen.UpdatePosition();
         // Destroy is deferred to the end of the frame, so the ended event below is still thrown.
         yield return new WaitForSeconds(fadeTime - 0.1f);
+        // HideEngine's routine that resets the vertical scene is cut off by this Destroy.
+        SceneManager.CURRENT_VERTICAL_SCENE = SceneManager.NO_SCENE;
         Destroy(gameObject);
 
         TransitionEventManager.Instance.ThrowTransitionEvent(TransitionStatus.ended, ENGINE_SCENE_NAME, SceneManager.GetCurrentSceneName());
@@ -1147,6 +1149,14 @@ public class Engine : MonoBehaviour {
 	}
 	
 	public void CloseAllLids() {
+		foreach (Transform t in _gameObject.GetComponentsInChildren<Transform>()) {
+			if (t.name.Contains("Lid")) {
+				iTween.RotateTo(t.gameObject, iTween.Hash(
+					"rotation", new Vector3(0, 0, 0),
+					"time", .337f,
+					"easetype", iTween.EaseType.easeOutSine));
+			}
+		}
 	}
 
 	private bool IsThisLidColliderEnabled(string objName) {

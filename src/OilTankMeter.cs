@@ -40,6 +40,7 @@ public class OilTankMeter : TouchHandler {
 	}
 	
 	void Initiate(){
+		inited = true;
 		_transform = transform;
 		originalPosition = _transform.position;
 		oilMeter = _transform.FindChild("oil1").transform;
@@ -57,8 +58,8 @@ public class OilTankMeter : TouchHandler {
 	}
 	
 	public void SetToInitialValue(float fillPercentage){
-		if(_transform == null) {
-			return;
+		if(!inited) {
+			Initiate();
 		}
 		
 		oilTankAmount = fillPercentage;
