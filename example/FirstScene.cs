@@ -35,13 +35,7 @@ public static class FirstScene
 
 	public static void RegisterPrefabs()
 	{
-		GameObject positions = Host.NewPrefab("Character/CharacterPositions");
-		Transform[] anchors = new Transform[9];
-		for (int i = 0; i < anchors.Length; i++)
-		{
-			anchors[i] = Child(positions, "Position" + i).transform;
-		}
-		positions.AddComponent<CharacterPositions>().characterPositions = anchors;
+		RegisterCharacterPositions();
 
 		GameObject loader = Host.NewPrefab("CircleLoader");
 		loader.AddComponent<MeshRenderer>();
@@ -50,6 +44,25 @@ public static class FirstScene
 		// The queue on the menu builds its cars from these.
 		CarPrefabs.RegisterCarPrefabs();
 		CarPrefabs.RegisterCustomerPrefabs();
+	}
+
+	/// <summary>
+	/// Character/CharacterPositions: one anchor per scene (main menu, then the eight garage
+	/// scenes), each at the same spot of its scene; ApplySceneOffsets moves them by the
+	/// scene offsets.
+	/// </summary>
+	public static void RegisterCharacterPositions()
+	{
+		GameObject prefab = Host.NewPrefab("Character/CharacterPositions");
+		string[] anchors = new string[SceneManager.HORIZONTAL_SCENES.Length + 1];
+		anchors[0] = "MainMenu";
+		System.Array.Copy(SceneManager.HORIZONTAL_SCENES, 0, anchors, 1, SceneManager.HORIZONTAL_SCENES.Length);
+		Transform[] positions = new Transform[anchors.Length];
+		for (int i = 0; i < anchors.Length; i++)
+		{
+			positions[i] = CarPrefabs.Child(prefab, anchors[i], new Vector3(-300, -150, -20)).transform;
+		}
+		prefab.AddComponent<CharacterPositions>().characterPositions = positions;
 	}
 
 	public static void Build()

@@ -245,23 +245,9 @@ namespace Game.Tests
 
 		#region Prefabs
 
-		/// <summary>
-		/// Character/CharacterPositions: one anchor per scene (main menu, then the eight garage
-		/// scenes), each at the same spot of its scene; ApplySceneOffsets moves them by the
-		/// scene offsets.
-		/// </summary>
 		public static void RegisterCharacterPositionsPrefab()
 		{
-			GameObject prefab = Host.NewPrefab("Character/CharacterPositions");
-			string[] anchors = new string[SceneManager.HORIZONTAL_SCENES.Length + 1];
-			anchors[0] = "MainMenu";
-			Array.Copy(SceneManager.HORIZONTAL_SCENES, 0, anchors, 1, SceneManager.HORIZONTAL_SCENES.Length);
-			Transform[] positions = new Transform[anchors.Length];
-			for (int i = 0; i < anchors.Length; i++)
-			{
-				positions[i] = Child(prefab, anchors[i], new Vector3(-300, -150, -20)).transform;
-			}
-			prefab.AddComponent<CharacterPositions>().characterPositions = positions;
+			FirstScene.RegisterCharacterPositions();
 		}
 
 		/// <summary>
