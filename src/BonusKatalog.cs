@@ -817,7 +817,7 @@ public class BonusKatalog : MonoBehaviour {
 	/// shrinks the background, then the book, and finally destroys it.
 	/// </summary>
 	public void CloseBook(){
-		GameObject g = GameObject.Find("Scenes/Exit/ExitScenePrefab/Heartometer").gameObject;
+		GameObject g = GameObject.Find("Scenes/ExitScenePrefab/Heartometer").gameObject;
 		g.GetComponent<ZENVEFEN.Heartometer>().UpdateCounter();
 		HOTween.To (_background.transform, 0.337f, 
 		            new TweenParms()

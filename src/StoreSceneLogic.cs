@@ -12,7 +12,6 @@ public class StoreSceneLogic : MonoBehaviour {
 	
 	void Start () {
 		ZENVEFEN.TransitionEventManager.Instance.TransitionEvent += OnTransitionEvent;
-		exitScenePrefab = transform.FindChild("Scenes/ExitScenePrefab").transform;
 	}
 	void OnDestroy() {
 		ZENVEFEN.TransitionEventManager.Instance.TransitionEvent -= OnTransitionEvent;
@@ -35,6 +34,7 @@ public class StoreSceneLogic : MonoBehaviour {
 			tryingToCreate = true;
 			storeObject = Instantiate(Resources.Load("Store/Store")) as GameObject;
 			yield return null; // One Frame are used to allow Start inside Store.cs, Store() construcor must not be used.
+			exitScenePrefab = transform.FindChild("Scenes/ExitScenePrefab");
 			Vector3 pos = storeObject.transform.position;
 			// Places the store a fixed 429 units left of the exit scene offset.
 			pos.x = SceneManager.GetSceneOffset(SceneManager.EXIT_SCENE).x - 429f;
