@@ -122,6 +122,8 @@ namespace Game.Tests
 		{
 			ShopScaffold.LoadExitScene();
 			Database.bonusKatalogData.SetHearts(100);
+			// Middle3Group, 25 hearts. Availability is not saved (every product loads available),
+			// so the lock is set in memory, as the game's own unlocking keeps it.
 			const int LOCKED = 40;
 			Database.bonusKatalogData.GetCurrentProductData()[LOCKED].available = false;
 			OpenBookAtSecondSpread();
