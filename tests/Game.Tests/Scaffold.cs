@@ -285,9 +285,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// DynamicScenes/ExitScenePrefab: the exit door and its handle, and the till: Register
-		/// with Payment and Heartometer (Numbers/nr1..nr5 text) beside KassaLada with its
-		/// moneyCompartment where the coins land.
+		/// DynamicScenes/ExitScenePrefab: the exit door and its handle, and the till: Heartometer
+		/// (with Payment; Numbers/nr1..nr5 text) beside KassaLada with its moneyCompartment where
+		/// the coins land, both straight under the scene, where BonusKatalog.CloseBook looks.
 		/// </summary>
 		public static void RegisterExitScenePrefab()
 		{
@@ -296,11 +296,10 @@ namespace Game.Tests
 			exitDoor.AddComponent<GarageDoor>().doorType = DoorType.Exit;
 			BuildDoorHandle(exitScene, "ExitDoorHandle", DOOR_HANDLE_POSITION);
 
-			GameObject till = Child(exitScene, "Till", new Vector3(-300, -250, -50));
-			GameObject kassaLada = Child(till, "KassaLada");
+			GameObject kassaLada = Child(exitScene, "KassaLada", new Vector3(-300, -250, -50));
 			kassaLada.AddComponent<MeshRenderer>();
 			Child(kassaLada, "moneyCompartment", new Vector3(0, -20, 0));
-			GameObject register = Child(till, "Register", new Vector3(0, 80, 0));
+			GameObject register = Child(exitScene, "Heartometer", new Vector3(-300, -170, -50));
 			for (int i = 1; i <= 5; i++)
 			{
 				GameObject digit = Child(register, "Numbers/nr" + i, new Vector3(-40 + 20 * i, 0, 0));

@@ -152,16 +152,11 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The exit scene as the game's code finds it: the till's Register (Payment, Heartometer)
-		/// and KassaLada straight under ExitScenePrefab, where BonusKatalog.CloseBook looks for
-		/// the Heartometer, and the book that opens the catalogue on the right.
+		/// The book that opens the catalogue, on the right of the exit scene.
 		/// </summary>
 		public static void RegisterExitSceneWithCatalogue()
 		{
 			GameObject exitScene = (GameObject)Resources.Load("DynamicScenes/ExitScenePrefab");
-			Transform till = exitScene.transform.Find("Till");
-			till.Find("Register").parent = exitScene.transform;
-			till.Find("KassaLada").parent = exitScene.transform;
 
 			GameObject opener = Scaffold.Child(exitScene, "BonusKatalogBook", new Vector3(400, 250, -50));
 			GameObject cover = Scaffold.Child(opener, "Cover");
