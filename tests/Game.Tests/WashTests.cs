@@ -91,12 +91,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>A finger rubs back and forth on the smudge, then lets go.</summary>
-		static void Rub(GameObject smudge)
+		static void Rub(GameObject smudge, int frames = RUB_FRAMES)
 		{
 			Vector2 at = Scaffold.ScreenOf(smudge);
 			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, at));
 			Host.Step();
-			for (int i = 0; i < RUB_FRAMES; i++)
+			for (int i = 0; i < frames; i++)
 			{
 				Vector2 delta = new Vector2(i % 2 == 0 ? 3 : -3, 0);
 				at = new Vector2(at.x + delta.x, at.y);
@@ -124,6 +124,11 @@ namespace Game.Tests
 			}
 		}
 
+		static float AlphaOf(Dirt dirt)
+		{
+			return dirt.GetComponent<exSprite>().color.a;
+		}
+
 		[Fact]
 		public void RubbingAllDirtOffInTheWashSceneFixesWashCar()
 		{
@@ -136,6 +141,40 @@ namespace Game.Tests
 
 			Assert.Empty(DirtOf(car));
 			Assert.True(WashAndPaintScaffold.IsFixed(IssueType.WashCar));
+		}
+
+		[Fact]
+		public void ABriefRubFadesASmudgePartWayAndLeavesTheWashToDo()
+		{
+			Garage garage = LoadGarageWithDirtyCar();
+			Car car = Scaffold.LetCustomerIn(garage);
+			Scaffold.GoToScene(garage, SceneManager.WASH_SCENE);
+			int smudges = DirtOf(car).Count;
+
+			Rub(DirtOf(car)[0].gameObject, 2);
+			Host.Run(FADE_OUT);
+
+			Assert.Equal(smudges, DirtOf(car).Count);
+			Assert.Contains(DirtOf(car), dirt => AlphaOf(dirt) > 0 && AlphaOf(dirt) < 1);
+			Assert.False(WashAndPaintScaffold.IsFixed(IssueType.WashCar));
+		}
+
+		[Fact]
+		public void AfterLeavingTheWashSceneRubbingCleansNothing()
+		{
+			Garage garage = LoadGarageWithDirtyCar();
+			Car car = Scaffold.LetCustomerIn(garage);
+			Scaffold.GoToScene(garage, SceneManager.WASH_SCENE);
+			Scaffold.GoToScene(garage, SceneManager.PUMP_SCENE);
+
+			foreach (Dirt dirt in DirtOf(car))
+			{
+				Rub(dirt.gameObject, 6);
+			}
+			Host.Run(FADE_OUT);
+
+			Assert.All(DirtOf(car), dirt => Assert.Equal(1f, AlphaOf(dirt)));
+			Assert.All(DirtOf(car), dirt => Assert.False(dirt.collider.enabled));
 		}
 	}
 }
