@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using EngineHost;
 using UnityEngine;
 using Xunit;
@@ -30,8 +31,8 @@ namespace Game.Tests
 		const float SPRAY_TIME = 5.5f;
 
 		/// <summary>
-		/// The garage with the paint scene's logic on "_GameController" and its prefabs, and a
-		/// first customer in line chosen by wanted.
+		/// The garage with the paint scene's logic on "_GameController" and its prefabs, and (unless
+		/// null) a first customer in line chosen by wanted.
 		/// </summary>
 		static Garage LoadGarageWithPaintScene(Predicate<Car> wanted)
 		{
@@ -39,8 +40,25 @@ namespace Game.Tests
 			RegisterColorPickerPrefab();
 			Garage garage = Scaffold.LoadGarage();
 			garage.gameController.gameObject.AddComponent<PaintSceneLogic>();
-			WashAndPaintScaffold.RebuildLineUntil(garage, wanted);
+			if (wanted != null)
+			{
+				WashAndPaintScaffold.RebuildLineUntil(garage, wanted);
+			}
 			return garage;
+		}
+
+		/// <summary>
+		/// Custom car 1 in the garage, as the backyard hands it over: the current car, on the
+		/// garage's spot, and the navigator menu lowered for it.
+		/// </summary>
+		static Car BringInCustomCar()
+		{
+			Car car = VehicleFactory.CreateCustomCar(1);
+			car.transform.position = new Vector3(0, -125, 0);
+			Settings.currentCar = car;
+			Settings.gameController.ThrowGameEvent(GameEvent.CustomCarEnteredGarage);
+			Host.Run(1.5f);
+			return car;
 		}
 
 		/// <summary>
@@ -95,8 +113,12 @@ namespace Game.Tests
 		/// <summary>Holds a finger on the car's middle for that long, then lets go.</summary>
 		static void SprayOnCar(Car car, float seconds)
 		{
-			Vector3 middle = car.transform.position + new Vector3(0, 60, 0);
-			Vector3 screen = Camera.main.WorldToScreenPoint(middle);
+			SprayAt(car.transform.position + new Vector3(0, 60, 0), seconds);
+		}
+
+		static void SprayAt(Vector3 worldPoint, float seconds)
+		{
+			Vector3 screen = Camera.main.WorldToScreenPoint(worldPoint);
 			Vector2 at = new Vector2(screen.x, screen.y);
 			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, at));
 			Host.Step();
@@ -130,6 +152,61 @@ namespace Game.Tests
 
 			Assert.True(WashAndPaintScaffold.IsFixed(IssueType.Repaint));
 			Assert.NotEqual(0, CountOf(BLUE, DrawPlaneTexture()));
+		}
+
+		[Fact]
+		public void SprayingBesideTheCarPaintsButDoesNotCountForTheRepaint()
+		{
+			Garage garage = LoadGarageWithPaintScene(car => car.repaintAmountNeeded > 0);
+			Car customerCar = Scaffold.LetCustomerIn(garage);
+			Scaffold.GoToScene(garage, SceneManager.PAINT_SCENE);
+			float needed = customerCar.repaintAmountNeeded;
+
+			PickColor(2);
+			SprayAt(customerCar.transform.position + new Vector3(400, 100, 0), SPRAY_TIME);
+
+			Assert.NotEqual(0, CountOf(BLUE, DrawPlaneTexture()));
+			Assert.Equal(needed, customerCar.repaintAmountNeeded);
+			Assert.False(WashAndPaintScaffold.IsFixed(IssueType.Repaint));
+		}
+
+		[Fact]
+		public void AFingerThatStartsOnThePickerAndSlidesOntoTheCarPaintsNothing()
+		{
+			Garage garage = LoadGarageWithPaintScene(null);
+			Car customerCar = Scaffold.LetCustomerIn(garage);
+			Scaffold.GoToScene(garage, SceneManager.PAINT_SCENE);
+			Color32[] before = DrawPlaneTexture().GetPixels32();
+
+			Vector2 from = ScreenOf(GameObject.Find("ColorPickerColors"));
+			Vector3 car = Camera.main.WorldToScreenPoint(customerCar.transform.position + new Vector3(0, 60, 0));
+			Host.Drag(0, from, new Vector2(car.x, car.y));
+
+			Assert.Equal(before, DrawPlaneTexture().GetPixels32());
+		}
+
+		[Fact]
+		public void ACustomCarsPaintIsSavedAsPngAndLoadedOnTheNextStart()
+		{
+			Garage garage = LoadGarageWithPaintScene(null);
+			Car customCar = BringInCustomCar();
+			Scaffold.GoToScene(garage, SceneManager.PAINT_SCENE);
+
+			PickColor(2);
+			SprayOnCar(customCar, 0.5f);
+			Texture2D texture = Settings.gameController.customCarTexture[0];
+			Assert.Same(texture, DrawPlaneTexture());
+			Assert.NotEqual(0, CountOf(BLUE, texture));
+
+			// What the backyard does when the car comes back to it.
+			customCar.SaveCustomCarTexture();
+			Color32[] painted = texture.GetPixels32();
+			Assert.True(File.Exists(Path.Combine(dataPath, "CC0.png")));
+
+			Restart();
+			new GameObject("_GameController").AddComponent<GameController>();
+
+			Assert.Equal(painted, Settings.gameController.customCarTexture[0].GetPixels32());
 		}
 	}
 }
