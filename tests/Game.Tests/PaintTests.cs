@@ -26,6 +26,8 @@ namespace Game.Tests
 		const float PICKER_WIDTH = 200;
 		static readonly Vector3 FIRST_CAN_POSITION = new Vector3(-440, 200, -50);
 		const float CAN_SPACING = 40;
+		// The cans' labels before one is chosen.
+		static readonly Color LABEL_COLOR = new Color(0.5f, 0.5f, 0.5f);
 
 		// A little more than the five seconds of spraying that a repaint needs.
 		const float SPRAY_TIME = 5.5f;
@@ -76,6 +78,7 @@ namespace Game.Tests
 				Vector3 position = FIRST_CAN_POSITION + Vector3.right * (CAN_SPACING * i);
 				Scaffold.AddBox(Scaffold.Child(cans, "Brush" + i, position), new Vector3(30, 60, 10));
 				labels[i] = Scaffold.Child(scene, "Labels/Label" + i, position).AddComponent<RageSpline>();
+				labels[i].fillColor1 = LABEL_COLOR;
 			}
 			PaintHelper helper = scene.AddComponent<PaintHelper>();
 			helper.sprayCansGroup = cans.transform;
@@ -152,6 +155,11 @@ namespace Game.Tests
 
 			Assert.True(WashAndPaintScaffold.IsFixed(IssueType.Repaint));
 			Assert.NotEqual(0, CountOf(BLUE, DrawPlaneTexture()));
+			// The tapped can is the chosen one in place of the default: its label shows it.
+			PaintHelper helper = GameObject.Find("PaintScenePrefab").GetComponent<PaintHelper>();
+			Color selected = Database.paletteDatabase.GetPaletteData("SprayCansSelectedColor").colors[0];
+			Assert.Equal(selected, helper.sprayLabels[3].fillColor1);
+			Assert.Equal(LABEL_COLOR, helper.sprayLabels[0].fillColor1);
 		}
 
 		[Fact]
