@@ -26,6 +26,7 @@ namespace Game.Tests
 			RegisterDirtPrefabs();
 			Garage garage = Scaffold.LoadGarage();
 			garage.gameController.gameObject.AddComponent<WashSceneLogic>();
+			// LoadGarage registers the part prefabs anew, so their bodies are added after it.
 			AddBodiesToCarParts();
 			WashAndPaintScaffold.RebuildLineUntil(garage, car => DirtOf(car).Count > 0);
 			return garage;
