@@ -275,7 +275,10 @@ namespace Holoville.HOTween
             if (parms.loops >= 0)
             {
                 float total = duration * Math.Max(1, parms.loops);
-                if (elapsed >= total)
+                // The same slack as the engine's WaitForSeconds, so that a tween and a wait of the
+                // same length started in one frame end in the same frame (a float sum of frame
+                // times falls just short of the total).
+                if (elapsed + 1e-5f >= total)
                 {
                     elapsed = total;
                     ApplyAt(total);
