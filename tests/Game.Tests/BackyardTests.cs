@@ -1,0 +1,163 @@
+using System.IO;
+using EngineHost;
+using UnityEngine;
+using Xunit;
+using ZENVEFEN;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The backyard's job: a custom car is taken from the backyard into the garage, changed and
+	/// let out again, and the next start of the game shows it the same; a reset in the settings
+	/// forgets it. The garage is Scaffold's, with the backyard of BackyardScaffold.
+	/// </summary>
+	public class BackyardTests : GameTest
+	{
+		// A colour that no custom car texture starts with.
+		static readonly Color PAINT = new Color(0.2f, 0.8f, 0.4f, 1f);
+
+		/// <summary>
+		/// Hands a new part to the finger beside the car (as the parts menu does) and drops it
+		/// above the menu: CarPart fits it on the current car.
+		/// </summary>
+		static void FitPart(string prefabName, CarPartType type)
+		{
+			CarPart part = VehicleFactory.GetSpecificCarPart(prefabName, type);
+			Host.Frames(1);
+			part.transform.position = new Vector3(300, 150, -50);
+			Scaffold.DragUp(part.gameObject, 30);
+			Host.Frames(1);
+		}
+
+		/// <summary>Hands an add-on to the finger above the car and drags it onto the car.</summary>
+		static CarAddOn FitAddOn(string prefabName)
+		{
+			GameObject addOn = (GameObject)Object.Instantiate(Resources.Load("CarParts/AddOns/" + prefabName));
+			addOn.transform.position = new Vector3(-60, 100, -50);
+			Host.Frames(1);
+			Vector2 from = Scaffold.ScreenOf(addOn);
+			Host.Drag(0, from, new Vector2(from.x, from.y - 180));
+			Host.Frames(1);
+			return addOn.GetComponent<CarAddOn>();
+		}
+
+		/// <summary>Paints a spot of the car's paint texture, as the paint scene's brush does.</summary>
+		static void Paint(int carNr)
+		{
+			Texture2D texture = Settings.gameController.customCarTexture[carNr - 1];
+			texture.SetPixel(100, 200, PAINT);
+			texture.Apply();
+		}
+
+		static Color32 PaintedSpot(int carNr)
+		{
+			return Settings.gameController.customCarTexture[carNr - 1].GetPixel(100, 200);
+		}
+
+		static void LoadMainMenu()
+		{
+			FirstScene.RegisterPrefabs();
+			Host.RegisterScene(FirstScene.NAME, delegate
+			{
+				FirstScene.BuildCamera();
+				FirstScene.BuildGameController();
+				FirstScene.BuildMainMenu();
+				FirstScene.BuildCharacter();
+			});
+			Host.LoadScene(FirstScene.NAME);
+			Host.Run(1.5f);
+		}
+
+		[Fact]
+		public void ChangedCustomCarComesBackTheSameAfterARestart()
+		{
+			Garage garage = BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+			Assert.Equal(GameState.Backyard, GameStateManager.Instance.GetCurrentState());
+
+			Car car = BackyardScaffold.TakeCarToGarage(1);
+			Assert.Same(car, Settings.currentCar);
+			Assert.Equal(GameState.Garage, GameStateManager.Instance.GetCurrentState());
+			Assert.False(Settings.character.gameObject.activeInHierarchy);
+
+			FitPart("Front16Group", CarPartType.Front);
+			CarAddOn addOn = FitAddOn("AddOn22");
+			Paint(1);
+			Assert.Equal("Front16Group", car.GetCarPart(CarPartType.Front).name);
+			Assert.Same(car.GetAddOnsGroup(), addOn.transform.parent);
+			Vector3 addOnPosition = addOn.transform.localPosition;
+
+			BackyardScaffold.DriveOutThroughExit(garage);
+			Assert.Equal(GameState.Backyard, GameStateManager.Instance.GetCurrentState());
+			Assert.Same(Backyard.instance.transform, car.transform.parent);
+
+			Restart();
+			BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+
+			Car again = CustomCarPool.Instance.GetCar(1);
+			Assert.Equal("Front16Group", again.GetCarPart(CarPartType.Front).name);
+			Assert.Equal(1, again.GetAddOnsGroup().childCount);
+			Transform addOnAgain = again.GetAddOnsGroup().GetChild(0);
+			Assert.Equal("AddOn22", addOnAgain.name);
+			Assert.Equal(addOnPosition, addOnAgain.localPosition);
+			Assert.Equal((Color32)PAINT, PaintedSpot(1));
+			Assert.Empty(Host.Errors);
+		}
+
+		[Fact]
+		public void ResetInTheSettingsForgetsTheCustomCars()
+		{
+			BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+			Car car = CustomCarPool.Instance.GetCar(2);
+			car.AddCarPart(VehicleFactory.GetSpecificCarPart("Front1Group", CarPartType.Front));
+			GameObject addOn = (GameObject)Object.Instantiate(Resources.Load("CarParts/AddOns/AddOn15"));
+			addOn.transform.position = car.transform.position;
+			Assert.True(car.AddAddOn(addOn.GetComponent<CarAddOn>()));
+			Paint(2);
+			Host.Frames(1);
+			car.SaveAllCustomCarData();
+
+			Restart();
+			LoadMainMenu();
+			Assert.Equal((Color32)PAINT, PaintedSpot(2));
+			Tap(GameObject.Find("MainMenu/SettingsButton"));
+			Tap(GameObject.Find("SettingsScreen/" + SettingsScreen.RESET_BUTTON));
+
+			// Car 2's default colour.
+			Assert.Equal((Color32)new Color(0.898f, 0.754f, 0.297f, 1), PaintedSpot(2));
+			Assert.False(File.Exists(Path.Combine(dataPath, "CC1.png")));
+
+			Restart();
+			BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+			Car again = CustomCarPool.Instance.GetCar(2);
+			Assert.Equal("Front16Group", again.GetCarPart(CarPartType.Front).name);
+			Assert.Equal(0, again.GetAddOnsGroup().childCount);
+			Assert.NotEqual((Color32)PAINT, PaintedSpot(2));
+		}
+
+		[Fact]
+		public void OnALowEndSystemTheReturnedCarIsSavedAndTheBackyardBuildsItAnew()
+		{
+			Settings.IS_LOW_END_SYSTEM = true;
+			Garage garage = BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+			Car car = BackyardScaffold.TakeCarToGarage(3);
+			// The garage was unloaded on the way to the backyard and its scene loaded anew.
+			BackyardScaffold.AddToGarageScene(garage);
+			FitPart("Front1Group", CarPartType.Front);
+			Paint(3);
+
+			BackyardScaffold.DriveOutThroughExit(garage);
+
+			Assert.Equal(GameState.Backyard, GameStateManager.Instance.GetCurrentState());
+			Assert.True(car == null);
+			Car again = CustomCarPool.Instance.GetCar(3);
+			Assert.Same(Backyard.instance.transform, again.transform.parent);
+			Assert.Equal("Front1Group", again.GetCarPart(CarPartType.Front).name);
+			Assert.True(File.Exists(Path.Combine(dataPath, "CC2.png")));
+		}
+	}
+}
