@@ -46,7 +46,7 @@ namespace Game.Tests
 		public const float CAR_EXIT_SECONDS = 2.7f + STATE_SWITCH_SECONDS;
 
 		/// <summary>
-		/// Every prefab the backyard and a custom car in the garage load: registered on top of
+		/// Every prefab the backyard and a custom car in the garage load, registered on top of
 		/// Scaffold.RegisterGaragePrefabs (this calls it).
 		/// </summary>
 		public static void RegisterBackyardPrefabs()
@@ -56,6 +56,7 @@ namespace Game.Tests
 			RegisterRaceDriverPrefabs();
 			RegisterAddOnPrefabs();
 			RegisterPaintScenePrefabs();
+			RegisterCircleLoaderPrefab();
 		}
 
 		/// <summary>
@@ -146,6 +147,17 @@ namespace Game.Tests
 		{
 			Host.NewPrefab("DynamicScenes/PaintScenePrefab").AddComponent<PaintHelper>();
 			Host.NewPrefab("Paint/Prefab/ColorPicker");
+		}
+
+		/// <summary>
+		/// CircleLoader, shown while a state switch waits for a scene load (the "Game" scene is
+		/// loaded anew on low-end systems).
+		/// </summary>
+		public static void RegisterCircleLoaderPrefab()
+		{
+			GameObject loader = Host.NewPrefab("CircleLoader");
+			loader.AddComponent<MeshRenderer>();
+			loader.AddComponent<CircleLoader>();
 		}
 
 		#region Playing

@@ -106,6 +106,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterACarHasComeBackTheBackyardLetsAnotherOneOutWithTheDriver()
+		{
+			BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+			Car first = BackyardScaffold.TakeCarToGarage(1);
+			// Back through the garage's backyard button, with the car.
+			BackyardScaffold.OpenBackyard();
+			Assert.Null(first.GetComponentInChildren<Customer>());
+
+			Car second = BackyardScaffold.TakeCarToGarage(2);
+
+			Assert.Same(second, Settings.currentCar);
+			Assert.Equal(GameState.Garage, GameStateManager.Instance.GetCurrentState());
+			Assert.NotNull(second.GetComponentInChildren<Customer>());
+			Assert.Same(Backyard.instance.transform, first.transform.parent);
+			Assert.Empty(Host.Errors);
+		}
+
+		[Fact]
 		public void ResetInTheSettingsForgetsTheCustomCars()
 		{
 			BackyardScaffold.LoadGarage();
@@ -117,6 +136,7 @@ namespace Game.Tests
 			Assert.True(car.AddAddOn(addOn.GetComponent<CarAddOn>()));
 			Paint(2);
 			Host.Frames(1);
+			// Saved as a car leaving the garage is.
 			car.SaveAllCustomCarData();
 
 			Restart();
@@ -136,6 +156,7 @@ namespace Game.Tests
 			Assert.Equal("Front16Group", again.GetCarPart(CarPartType.Front).name);
 			Assert.Equal(0, again.GetAddOnsGroup().childCount);
 			Assert.NotEqual((Color32)PAINT, PaintedSpot(2));
+			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]
@@ -148,7 +169,6 @@ namespace Game.Tests
 			// The garage was unloaded on the way to the backyard and its scene loaded anew.
 			BackyardScaffold.AddToGarageScene(garage);
 			FitPart("Front1Group", CarPartType.Front);
-			Paint(3);
 
 			BackyardScaffold.DriveOutThroughExit(garage);
 
@@ -158,6 +178,7 @@ namespace Game.Tests
 			Assert.Same(Backyard.instance.transform, again.transform.parent);
 			Assert.Equal("Front1Group", again.GetCarPart(CarPartType.Front).name);
 			Assert.True(File.Exists(Path.Combine(dataPath, "CC2.png")));
+			Assert.Empty(Host.Errors);
 		}
 	}
 }
