@@ -54,20 +54,6 @@ namespace Game.Tests
 			return Settings.gameController.customCarTexture[carNr - 1].GetPixel(100, 200);
 		}
 
-		static void LoadMainMenu()
-		{
-			FirstScene.RegisterPrefabs();
-			Host.RegisterScene(FirstScene.NAME, delegate
-			{
-				FirstScene.BuildCamera();
-				FirstScene.BuildGameController();
-				FirstScene.BuildMainMenu();
-				FirstScene.BuildCharacter();
-			});
-			Host.LoadScene(FirstScene.NAME);
-			Host.Run(1.5f);
-		}
-
 		[Fact]
 		public void ChangedCustomCarComesBackTheSameAfterARestart()
 		{
@@ -127,27 +113,27 @@ namespace Game.Tests
 		[Fact]
 		public void ResetInTheSettingsForgetsTheCustomCars()
 		{
-			BackyardScaffold.LoadGarage();
+			Garage garage = BackyardScaffold.LoadGarage();
+			Host.RegisterScene(FirstScene.NAME, FirstScene.BuildMainMenu);
 			BackyardScaffold.OpenBackyard();
-			Car car = CustomCarPool.Instance.GetCar(2);
-			car.AddCarPart(VehicleFactory.GetSpecificCarPart("Front1Group", CarPartType.Front));
-			GameObject addOn = (GameObject)Object.Instantiate(Resources.Load("CarParts/AddOns/AddOn15"));
-			addOn.transform.position = car.transform.position;
-			Assert.True(car.AddAddOn(addOn.GetComponent<CarAddOn>()));
+			Car car = BackyardScaffold.TakeCarToGarage(2);
+			FitPart("Front1Group", CarPartType.Front);
+			FitAddOn("AddOn15");
 			Paint(2);
-			Host.Frames(1);
-			// Saved as a car leaving the garage is.
-			car.SaveAllCustomCarData();
+			// Home to the main menu: the car goes back to the backyard and is saved.
+			Tap(garage.homeButton.gameObject);
+			Host.Run(BackyardScaffold.STATE_SWITCH_SECONDS);
+			Assert.Equal(GameState.MainMenu, GameStateManager.Instance.GetCurrentState());
 
-			Restart();
-			LoadMainMenu();
-			Assert.Equal((Color32)PAINT, PaintedSpot(2));
 			Tap(GameObject.Find("MainMenu/SettingsButton"));
 			Tap(GameObject.Find("SettingsScreen/" + SettingsScreen.RESET_BUTTON));
+			Host.Frames(1);
 
+			Assert.True(car == null);
+			Assert.False(PlayerPrefs.HasKey("CARDATA_CustomCar2"));
+			Assert.False(File.Exists(Path.Combine(dataPath, "CC1.png")));
 			// Car 2's default colour.
 			Assert.Equal((Color32)new Color(0.898f, 0.754f, 0.297f, 1), PaintedSpot(2));
-			Assert.False(File.Exists(Path.Combine(dataPath, "CC1.png")));
 
 			Restart();
 			BackyardScaffold.LoadGarage();
