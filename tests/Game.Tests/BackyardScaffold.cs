@@ -140,12 +140,21 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// DynamicScenes/PaintScenePrefab (with its PaintHelper) and Paint/Prefab/ColorPicker,
-		/// which PaintSceneLogic builds when it starts.
+		/// DynamicScenes/PaintScenePrefab and Paint/Prefab/ColorPicker, which PaintSceneLogic
+		/// builds when it starts. The PaintHelper holds one spray can, SprayCans/Brush0 (the
+		/// default brush), with its label spline; the colour picker is left out.
 		/// </summary>
 		public static void RegisterPaintScenePrefabs()
 		{
-			Host.NewPrefab("DynamicScenes/PaintScenePrefab").AddComponent<PaintHelper>();
+			GameObject scene = Host.NewPrefab("DynamicScenes/PaintScenePrefab");
+			GameObject sprayCans = Scaffold.Child(scene, "SprayCans");
+			GameObject brush = Scaffold.Child(sprayCans, "Brush0");
+			RageSpline label = Scaffold.Child(brush, "Label").AddComponent<RageSpline>();
+			PaintHelper helper = scene.AddComponent<PaintHelper>();
+			helper.sprayCansGroup = sprayCans.transform;
+			helper.defaultBrush = brush;
+			helper.sprayLabels = new RageSpline[] { label };
+			helper.iconRageSplineMapping = new PaintIconMapping[0];
 			Host.NewPrefab("Paint/Prefab/ColorPicker");
 		}
 
@@ -184,6 +193,17 @@ namespace Game.Tests
 			Host.Tap(Scaffold.ScreenOf(car.gameObject));
 			Host.Run(CAR_DRIVE_OUT_SECONDS);
 			return car;
+		}
+
+		/// <summary>
+		/// Moves to the paint scene and sprays once with the default can at a world point of the
+		/// scene (on the draw plane, off the car).
+		/// </summary>
+		public static void SprayInPaintScene(Garage garage, Vector3 worldPoint)
+		{
+			Scaffold.GoToScene(garage, SceneManager.PAINT_SCENE);
+			Vector3 screen = Camera.main.WorldToScreenPoint(worldPoint);
+			Host.Tap(new Vector2(screen.x, screen.y));
 		}
 
 		/// <summary>

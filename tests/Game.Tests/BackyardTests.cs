@@ -13,9 +13,6 @@ namespace Game.Tests
 	/// </summary>
 	public class BackyardTests : GameTest
 	{
-		// A colour that no custom car texture starts with.
-		static readonly Color PAINT = new Color(0.2f, 0.8f, 0.4f, 1f);
-
 		/// <summary>
 		/// Hands a new part to the finger beside the car (as the parts menu does) and drops it
 		/// above the menu: CarPart fits it on the current car.
@@ -41,17 +38,9 @@ namespace Game.Tests
 			return addOn.GetComponent<CarAddOn>();
 		}
 
-		/// <summary>Paints a spot of the car's paint texture, as the paint scene's brush does.</summary>
-		static void Paint(int carNr)
+		static Texture2D PaintTexture(int carNr)
 		{
-			Texture2D texture = Settings.gameController.customCarTexture[carNr - 1];
-			texture.SetPixel(100, 200, PAINT);
-			texture.Apply();
-		}
-
-		static Color32 PaintedSpot(int carNr)
-		{
-			return Settings.gameController.customCarTexture[carNr - 1].GetPixel(100, 200);
+			return Settings.gameController.customCarTexture[carNr - 1];
 		}
 
 		[Fact]
@@ -68,7 +57,10 @@ namespace Game.Tests
 
 			FitPart("Front16Group", CarPartType.Front);
 			CarAddOn addOn = FitAddOn("AddOn22");
-			Paint(1);
+			Color32[] unpainted = PaintTexture(1).GetPixels32();
+			BackyardScaffold.SprayInPaintScene(garage, new Vector3(-350, 150, 0));
+			Color32[] painted = PaintTexture(1).GetPixels32();
+			Assert.NotEqual(unpainted, painted);
 			Assert.Equal("Front16Group", car.GetCarPart(CarPartType.Front).name);
 			Assert.Same(car.GetAddOnsGroup(), addOn.transform.parent);
 			Vector3 addOnPosition = addOn.transform.localPosition;
@@ -87,7 +79,7 @@ namespace Game.Tests
 			Transform addOnAgain = again.GetAddOnsGroup().GetChild(0);
 			Assert.Equal("AddOn22", addOnAgain.name);
 			Assert.Equal(addOnPosition, addOnAgain.localPosition);
-			Assert.Equal((Color32)PAINT, PaintedSpot(1));
+			Assert.Equal(painted, PaintTexture(1).GetPixels32());
 			Assert.Empty(Host.Errors);
 		}
 
@@ -119,7 +111,8 @@ namespace Game.Tests
 			Car car = BackyardScaffold.TakeCarToGarage(2);
 			FitPart("Front1Group", CarPartType.Front);
 			FitAddOn("AddOn15");
-			Paint(2);
+			BackyardScaffold.SprayInPaintScene(garage, new Vector3(-350, 150, 0));
+			Color32[] painted = PaintTexture(2).GetPixels32();
 			// Home to the main menu: the car goes back to the backyard and is saved.
 			Tap(garage.homeButton.gameObject);
 			Host.Run(BackyardScaffold.STATE_SWITCH_SECONDS);
@@ -132,8 +125,9 @@ namespace Game.Tests
 			Assert.True(car == null);
 			Assert.False(PlayerPrefs.HasKey("CARDATA_CustomCar2"));
 			Assert.False(File.Exists(Path.Combine(dataPath, "CC1.png")));
-			// Car 2's default colour.
-			Assert.Equal((Color32)new Color(0.898f, 0.754f, 0.297f, 1), PaintedSpot(2));
+			// All in car 2's default colour.
+			Color32 carTwoDefault = new Color(0.898f, 0.754f, 0.297f, 1);
+			Assert.True(System.Array.TrueForAll(PaintTexture(2).GetPixels32(), pixel => pixel.Equals(carTwoDefault)));
 
 			Restart();
 			BackyardScaffold.LoadGarage();
@@ -141,7 +135,7 @@ namespace Game.Tests
 			Car again = CustomCarPool.Instance.GetCar(2);
 			Assert.Equal("Front16Group", again.GetCarPart(CarPartType.Front).name);
 			Assert.Equal(0, again.GetAddOnsGroup().childCount);
-			Assert.NotEqual((Color32)PAINT, PaintedSpot(2));
+			Assert.NotEqual(painted, PaintTexture(2).GetPixels32());
 			Assert.Empty(Host.Errors);
 		}
 
