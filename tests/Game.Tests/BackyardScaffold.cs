@@ -6,9 +6,10 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The backyard and what it reaches for, built with the host API on top of the garage of
-	/// Scaffold: the BackyardScene prefab (four car spots and the back button), the race driver's
-	/// body, the custom cars' paint materials and add-ons, the garage's backyard button and the
-	/// paint logic on _GameController that saves a custom car's paint.
+	/// Scaffold: the BackyardScene prefab (four car spots and the back button, which leads on to
+	/// the race menu), the race driver's body, the add-ons, the garage's backyard button, and the
+	/// paint scene with the PaintSceneLogic on _GameController, which also saves a custom car's
+	/// paint. The paint materials and brushes ship as blank files in src/Resources/Paint.
 	///
 	/// Layout: the backyard camera stands at (0, 0, -3000) (GameStateManager), the BackyardScene
 	/// at z = -2000, between it and the garage camera's z = -500, so neither sees the other's
@@ -142,7 +143,7 @@ namespace Game.Tests
 		/// <summary>
 		/// DynamicScenes/PaintScenePrefab and Paint/Prefab/ColorPicker, which PaintSceneLogic
 		/// builds when it starts. The PaintHelper holds one spray can, SprayCans/Brush0 (the
-		/// default brush), with its label spline; the colour picker is left out.
+		/// default brush), with its label spline; the colour picker is an empty object.
 		/// </summary>
 		public static void RegisterPaintScenePrefabs()
 		{
