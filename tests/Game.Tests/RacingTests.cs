@@ -106,6 +106,43 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// A second tap on a joined player's button takes the player out: from between others the
+		/// race goes on with the rest; the last one out hides the start button.
+		/// </summary>
+		[Fact]
+		public void SecondTapLeavesTheRace()
+		{
+			GoToTrack(1, false);
+			List<RacingEvent> events = RecordRacingEvents();
+			RacingScaffold.Join(1, 2, 3);
+
+			Tap(RacingScaffold.PlayerButton(2));
+			Assert.Equal(2, RaceManager.instance.GetNrofPlayers());
+			Car car2 = CustomCarPool.Instance.GetCar(2);
+			Assert.Equal("CarPosition", car2.transform.parent.name);
+
+			RacingScaffold.StartRace();
+			Host.SetTouches(RacingScaffold.Pedal(0, 1, TouchPhase.Began), RacingScaffold.Pedal(1, 3, TouchPhase.Began));
+			Host.Step();
+			Host.SetTouches(RacingScaffold.Pedal(0, 1, TouchPhase.Stationary), RacingScaffold.Pedal(1, 3, TouchPhase.Stationary));
+			Host.Run(10f);
+			Host.SetTouches();
+			Assert.Contains(RacingEvent.RaceCompleted, events);
+			Assert.NotNull(RacingScaffold.Prize(2));
+			Assert.Null(RacingScaffold.Prize(3));
+
+			// Back for the next race, players 1 and 3 leave: the start button shrinks away.
+			Host.Run(8f);
+			GameObject startButton = GameObject.Find("RaceController/GUI/StartRaceButton");
+			Assert.Equal(Vector3.one, startButton.transform.localScale);
+			Tap(RacingScaffold.PlayerButton(1));
+			Tap(RacingScaffold.PlayerButton(3));
+			Host.Run(RacingScaffold.START_BUTTON_SECONDS);
+			Assert.Equal(0, RaceManager.instance.GetNrofPlayers());
+			Assert.Equal(Vector3.zero, startButton.transform.localScale);
+		}
+
+		/// <summary>
 		/// One player holds the pedal for longer than a lap takes at full speed: the car spins out
 		/// (and never gets round) only when offroad is on and the track has a danger zone.
 		/// </summary>
