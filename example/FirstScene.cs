@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using EngineHost;
 using UnityEngine;
 using ZENVEFEN;
+using static CarPrefabs;
 
 /// <summary>
 /// The engine's part of the start: the objects of the first scene ("MainMenu") with the game's
@@ -18,13 +19,6 @@ public static class FirstScene
 	static readonly Vector3 MENU_POSITION = new Vector3(0, 0, -2500);
 
 	// Every clip the character's controller plays by name.
-	static readonly string[] CHARACTER_CLIPS = new string[]
-	{
-		"EyesLeft", "EyesMiddle", "EyesRight", "CharIdle1", "CharIdle2", "CharIdle3", "CharIdle4",
-		"CharHappy1", "CharHappy2", "CharBye1", "CharBye2", "CharPoked1", "CharPoked2", "CharHi1",
-		"CharFright1", "CharFright2", "CharSurprised1", "CharSurprised2", "CharListening1"
-	};
-
 	/// <summary>Registers the scene and its prefabs, then loads it as the engine loads the first scene.</summary>
 	public static void Load()
 	{
@@ -60,7 +54,7 @@ public static class FirstScene
 		Transform[] positions = new Transform[anchors.Length];
 		for (int i = 0; i < anchors.Length; i++)
 		{
-			positions[i] = CarPrefabs.Child(prefab, anchors[i], new Vector3(-300, -150, -20)).transform;
+			positions[i] = Child(prefab, anchors[i], new Vector3(-300, -150, -20)).transform;
 		}
 		prefab.AddComponent<CharacterPositions>().characterPositions = positions;
 	}
@@ -115,34 +109,6 @@ public static class FirstScene
 		Button(menu, "SettingsButton", new Vector3(-450, 300, 0)).AddComponent<SettingsButton>();
 	}
 
-	public static void BuildCharacter()
-	{
-		GameObject characterObject = new GameObject("Character");
-		Character character = characterObject.AddComponent<Character>();
-		character.bodyOutfit = Outfit(characterObject, "Body", 5);
-		character.headAccessories = Outfit(characterObject, "HeadAccessory", 5);
-		character.byxaLOOutfit = Outfit(characterObject, "ByxaLO", 3);
-		character.byxaLUOutfit = Outfit(characterObject, "ByxaLU", 3);
-		character.byxaROOutfit = Outfit(characterObject, "ByxaRO", 3);
-		character.byxaRUOutfit = Outfit(characterObject, "ByxaRU", 3);
-		character.sleeveLOOutfit = Outfit(characterObject, "SleeveLO", 3);
-		character.sleeveROOutfit = Outfit(characterObject, "SleeveRO", 3);
-		character.sleeveLUOutfit = Outfit(characterObject, "SleeveLU", 2);
-		character.sleeveRUOutfit = Outfit(characterObject, "SleeveRU", 2);
-		character.hatSymbols = Outfit(characterObject, "HatSymbol", 2);
-		character.eyeLeftAnimator = Animator(characterObject, "EyeL");
-		character.eyeRightAnimator = Animator(characterObject, "EyeR");
-		character.mouthAnimator = Animator(characterObject, "Mouth");
-
-		GameObject animations = Child(characterObject, "Animations");
-		animations.AddComponent<AnimationController>();
-		Animation animation = Child(animations, "ControllerMain").AddComponent<Animation>();
-		foreach (string clip in CHARACTER_CLIPS)
-		{
-			Host.AddAnimationClip(animation, clip, 1f);
-		}
-	}
-
 	// Three slots outside the garage, the first in front.
 	public static void BuildCustomerQueue()
 	{
@@ -156,14 +122,6 @@ public static class FirstScene
 		queue.AddComponent<CustomerQueue>().positions = slots;
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		child.transform.localPosition = Vector3.zero;
-		return child;
-	}
-
 	static GameObject Button(GameObject parent, string name, Vector3 localPosition)
 	{
 		GameObject button = Child(parent, name);
@@ -173,21 +131,64 @@ public static class FirstScene
 		return button;
 	}
 
-	static GameObject[] Outfit(GameObject character, string name, int count)
+	/// <summary>
+	/// The Character with what it reads: a collider for pokes, its AnimationController with
+	/// the ControllerMain Animation holding its clips, eye and mouth animators, and the outfit
+	/// groups (5 bodies and head items, 3 trousers and upper sleeves, 2 lower sleeves and hat
+	/// symbols).
+	/// </summary>
+	public static Character BuildCharacter()
 	{
-		List<GameObject> items = new List<GameObject>();
-		for (int i = 0; i < count; i++)
+		GameObject characterObject = new GameObject("Character");
+		AddBox(characterObject, new Vector3(100, 200, 10));
+
+		GameObject controllerMain = Child(characterObject, "ControllerMain");
+		Animation animation = controllerMain.AddComponent<Animation>();
+		foreach (string clip in new[] {
+			"CharHappy1", "CharHappy2", "CharBye1", "CharBye2", "CharPoked1", "CharPoked2", "CharHi1",
+			"CharFright1", "CharFright2", "CharIdle1", "CharIdle2", "CharIdle3", "CharIdle4",
+			"CharSurprised1", "CharSurprised2", "EyesLeft", "EyesMiddle", "EyesRight", "CharListening1" })
 		{
-			items.Add(Child(character, name + (i + 1)));
+			Host.AddAnimationClip(animation, clip, 1f);
 		}
-		return items.ToArray();
+		characterObject.AddComponent<AnimationController>();
+
+		Character character = characterObject.AddComponent<Character>();
+		character.eyeLeftAnimator = Animator(characterObject, "EyeL", "x1");
+		character.eyeRightAnimator = Animator(characterObject, "EyeR", "x1");
+		character.mouthAnimator = Animator(characterObject, "Mouth", "x1");
+		character.bodyOutfit = Outfit(characterObject, "Body", 5);
+		character.headAccessories = Outfit(characterObject, "Head", 5);
+		character.byxaLOOutfit = Outfit(characterObject, "ByxaLO", 3);
+		character.byxaROOutfit = Outfit(characterObject, "ByxaRO", 3);
+		character.byxaLUOutfit = Outfit(characterObject, "ByxaLU", 3);
+		character.byxaRUOutfit = Outfit(characterObject, "ByxaRU", 3);
+		character.sleeveLOOutfit = Outfit(characterObject, "SleeveLO", 3);
+		character.sleeveROOutfit = Outfit(characterObject, "SleeveRO", 3);
+		character.sleeveLUOutfit = Outfit(characterObject, "SleeveLU", 2);
+		character.sleeveRUOutfit = Outfit(characterObject, "SleeveRU", 2);
+		character.hatSymbols = Outfit(characterObject, "HatSymbol", 2);
+		return character;
 	}
 
-	static ObjectAnimator Animator(GameObject character, string name)
+	static ObjectAnimator Animator(GameObject parent, string name, string defaultFrame)
 	{
-		ObjectAnimator animator = Child(character, name).AddComponent<ObjectAnimator>();
+		GameObject animated = Child(parent, name);
+		Child(animated, defaultFrame);
+		ObjectAnimator animator = animated.AddComponent<ObjectAnimator>();
 		animator.animatorIdentifier = name;
-		animator.defaultFrameName = "";
+		animator.defaultFrameName = defaultFrame;
 		return animator;
+	}
+
+	static GameObject[] Outfit(GameObject parent, string group, int count)
+	{
+		GameObject groupObject = Child(parent, group);
+		GameObject[] items = new GameObject[count];
+		for (int i = 0; i < count; i++)
+		{
+			items[i] = Child(groupObject, group + i);
+		}
+		return items;
 	}
 }

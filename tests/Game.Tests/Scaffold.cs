@@ -180,65 +180,9 @@ namespace Game.Tests
 			return handle.AddComponent<DoorOpener>();
 		}
 
-		/// <summary>
-		/// The Character with what it reads: a collider for pokes, its AnimationController with
-		/// the ControllerMain Animation holding its clips, eye and mouth animators, and the outfit
-		/// groups (5 bodies and head items, 3 trousers and upper sleeves, 2 lower sleeves and hat
-		/// symbols).
-		/// </summary>
 		public static Character BuildCharacter()
 		{
-			GameObject characterObject = new GameObject("Character");
-			AddBox(characterObject, new Vector3(100, 200, 10));
-
-			GameObject controllerMain = Child(characterObject, "ControllerMain");
-			Animation animation = controllerMain.AddComponent<Animation>();
-			foreach (string clip in new[] {
-				"CharHappy1", "CharHappy2", "CharBye1", "CharBye2", "CharPoked1", "CharPoked2", "CharHi1",
-				"CharFright1", "CharFright2", "CharIdle1", "CharIdle2", "CharIdle3", "CharIdle4",
-				"CharSurprised1", "CharSurprised2", "EyesLeft", "EyesMiddle", "EyesRight", "CharListening1" })
-			{
-				Host.AddAnimationClip(animation, clip, 1f);
-			}
-			characterObject.AddComponent<AnimationController>();
-
-			Character character = characterObject.AddComponent<Character>();
-			character.eyeLeftAnimator = Animator(characterObject, "EyeL", "x1");
-			character.eyeRightAnimator = Animator(characterObject, "EyeR", "x1");
-			character.mouthAnimator = Animator(characterObject, "Mouth", "x1");
-			character.bodyOutfit = Outfit(characterObject, "Body", 5);
-			character.headAccessories = Outfit(characterObject, "Head", 5);
-			character.byxaLOOutfit = Outfit(characterObject, "ByxaLO", 3);
-			character.byxaROOutfit = Outfit(characterObject, "ByxaRO", 3);
-			character.byxaLUOutfit = Outfit(characterObject, "ByxaLU", 3);
-			character.byxaRUOutfit = Outfit(characterObject, "ByxaRU", 3);
-			character.sleeveLOOutfit = Outfit(characterObject, "SleeveLO", 3);
-			character.sleeveROOutfit = Outfit(characterObject, "SleeveRO", 3);
-			character.sleeveLUOutfit = Outfit(characterObject, "SleeveLU", 2);
-			character.sleeveRUOutfit = Outfit(characterObject, "SleeveRU", 2);
-			character.hatSymbols = Outfit(characterObject, "HatSymbol", 2);
-			return character;
-		}
-
-		private static ObjectAnimator Animator(GameObject parent, string name, string defaultFrame)
-		{
-			GameObject animated = Child(parent, name);
-			Child(animated, defaultFrame);
-			ObjectAnimator animator = animated.AddComponent<ObjectAnimator>();
-			animator.animatorIdentifier = name;
-			animator.defaultFrameName = defaultFrame;
-			return animator;
-		}
-
-		private static GameObject[] Outfit(GameObject parent, string group, int count)
-		{
-			GameObject groupObject = Child(parent, group);
-			GameObject[] items = new GameObject[count];
-			for (int i = 0; i < count; i++)
-			{
-				items[i] = Child(groupObject, group + i);
-			}
-			return items;
+			return FirstScene.BuildCharacter();
 		}
 
 		#endregion
