@@ -84,5 +84,23 @@ namespace Game.Tests
 			Assert.False(SceneManager.scenesParent.gameObject.activeInHierarchy);
 			Assert.False(garage.navigatorMenu.gameObject.activeInHierarchy);
 		}
+
+		[Fact]
+		public void TheBackButtonLeadsFromTheBackyardToTheRaceMenuAndFromThereToTheGarage()
+		{
+			BackyardScaffold.RegisterBackyardPrefabs();
+			BackyardScaffold.AddToGarageScene(RacingScaffold.LoadGarage(1, false));
+			BackyardScaffold.OpenBackyard();
+			Assert.Equal(GameState.Backyard, GameStateManager.Instance.GetCurrentState());
+
+			Tap(Backyard.instance.GetComponentInChildren<BackButton>().gameObject);
+			Host.Run(BackyardScaffold.STATE_SWITCH_SECONDS);
+			Assert.Equal(GameState.RaceTrackMenu, GameStateManager.Instance.GetCurrentState());
+
+			Tap(GameObject.Find("RaceTrackMenu/BackButton"));
+			Host.Run(BackyardScaffold.STATE_SWITCH_SECONDS);
+			Assert.Equal(GameState.Garage, GameStateManager.Instance.GetCurrentState());
+			Assert.Null(GameObject.Find("RaceTrackMenu"));
+		}
 }
 }

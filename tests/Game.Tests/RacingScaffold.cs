@@ -120,10 +120,16 @@ namespace Game.Tests
 			prefab.AddComponent<AddPlayerButton>();
 		}
 
-		/// <summary>The race menu: a TrackSelectButton per track, each tapped on its first child.</summary>
+		/// <summary>
+		/// The race menu: a TrackSelectButton per track, each tapped on its first child, and the
+		/// BackButton (top left) back to the garage.
+		/// </summary>
 		private static void BuildRaceTrackMenuScene()
 		{
 			GameObject menu = new GameObject("RaceTrackMenu");
+			GameObject backButton = Scaffold.Child(menu, "BackButton", new Vector3(-450, 320, 0));
+			Scaffold.AddBox(backButton, new Vector3(60, 60, 10));
+			backButton.AddComponent<BackButton>();
 			for (int i = 1; i <= 3; i++)
 			{
 				GameObject button = Scaffold.Child(menu, "Track" + i + "Button", new Vector3(-300 + 300 * (i - 1), 0, 0));
