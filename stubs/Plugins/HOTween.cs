@@ -235,11 +235,6 @@ namespace Holoville.HOTween
             }
         }
 
-        internal bool IsKilled
-        {
-            get { return killed; }
-        }
-
         // Advances by dt seconds; true when the tween has just finished.
         internal bool Advance(float dt)
         {

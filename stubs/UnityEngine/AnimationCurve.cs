@@ -45,11 +45,6 @@ namespace UnityEngine
             SetKeys(keys);
         }
 
-        internal int length
-        {
-            get { return keys == null ? 0 : keys.Length; }
-        }
-
         internal void SetKeys(Keyframe[] newKeys)
         {
             Keyframe[] copy = newKeys == null ? new Keyframe[0] : (Keyframe[])newKeys.Clone();
@@ -63,13 +58,6 @@ namespace UnityEngine
             return new AnimationCurve(
                 new Keyframe(timeStart, valueStart, 0f, slope),
                 new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        internal static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         // The curve's value at time: cubic Hermite between the two keys around it (using the first one's out

@@ -90,10 +90,5 @@ namespace UnityEngine
         {
             get { return (float)EngineLoop.Now; }
         }
-
-        internal static int frameCount
-        {
-            get { return EngineLoop.Frame; }
-        }
     }
 }

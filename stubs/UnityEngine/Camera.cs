@@ -36,26 +36,6 @@ namespace UnityEngine
             set { m_OrthographicSize = value; }
         }
 
-        internal bool orthographic
-        {
-            get { return true; }
-        }
-
-        internal float pixelWidth
-        {
-            get { return Screen.width; }
-        }
-
-        internal float pixelHeight
-        {
-            get { return Screen.height; }
-        }
-
-        internal float aspect
-        {
-            get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; }
-        }
-
         // World units per screen pixel.
         private float UnitsPerPixel
         {
@@ -98,18 +78,6 @@ namespace UnityEngine
         internal Vector3 ViewportToScreenPoint(Vector3 position)
         {
             return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-        }
-
-        internal Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            float w = Screen.width;
-            float h = Screen.height;
-            return new Vector3(w > 0f ? position.x / w : 0f, h > 0f ? position.y / h : 0f, position.z);
-        }
-
-        internal Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            return ScreenToViewportPoint(WorldToScreenPoint(position));
         }
 
         // A ray from the screen point on the camera's plane, along the camera's forward axis.

@@ -53,11 +53,6 @@ namespace UnityEngine
             get { return new Color(0f, 1f, 0f, 1f); }
         }
 
-        internal static Color blue
-        {
-            get { return new Color(0f, 0f, 1f, 1f); }
-        }
-
         public static Color cyan
         {
             get { return new Color(0f, 1f, 1f, 1f); }
@@ -72,26 +67,6 @@ namespace UnityEngine
         {
             // Unity's yellow is not pure: its green is a little below 1.
             get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); }
-        }
-
-        internal static Color gray
-        {
-            get { return new Color(0.5f, 0.5f, 0.5f, 1f); }
-        }
-
-        internal static Color Lerp(Color from, Color to, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return LerpUnclamped(from, to, t);
-        }
-
-        internal static Color LerpUnclamped(Color from, Color to, float t)
-        {
-            return new Color(
-                from.r + (to.r - from.r) * t,
-                from.g + (to.g - from.g) * t,
-                from.b + (to.b - from.b) * t,
-                from.a + (to.a - from.a) * t);
         }
 
         // Approximate comparison (as a 4-component vector), as Unity does.

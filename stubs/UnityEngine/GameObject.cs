@@ -56,11 +56,6 @@ namespace UnityEngine
             get { return ownTransform; }
         }
 
-        internal bool activeSelf
-        {
-            get { return activeSelfFlag; }
-        }
-
         public bool activeInHierarchy
         {
             get

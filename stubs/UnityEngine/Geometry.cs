@@ -21,18 +21,6 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        internal float x
-        {
-            get { return m_XMin; }
-            set { m_XMin = value; }
-        }
-
-        internal float y
-        {
-            get { return m_YMin; }
-            set { m_YMin = value; }
-        }
-
         public float width
         {
             get { return m_Width; }
@@ -151,22 +139,6 @@ namespace UnityEngine
             m_Center = min + m_Extents;
         }
 
-        internal void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        internal void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        internal void Expand(float amount)
-        {
-            m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-        }
-
         // Inclusive of the faces.
         public bool Contains(Vector3 point)
         {
@@ -282,18 +254,16 @@ namespace UnityEngine
         }
     }
 
-    // What a physics ray hit: the collider, the point, the distance from the ray's origin and the texture coordinate.
+    // What a physics ray hit: the collider, the distance from the ray's origin and the texture coordinate.
     public struct RaycastHit
     {
         private Collider m_Collider;
-        private Vector3 m_Point;
         private float m_Distance;
         private Vector2 m_TextureCoord;
 
-        internal RaycastHit(Collider collider, Vector3 point, float distance, Vector2 textureCoord)
+        internal RaycastHit(Collider collider, float distance, Vector2 textureCoord)
         {
             m_Collider = collider;
-            m_Point = point;
             m_Distance = distance;
             m_TextureCoord = textureCoord;
         }
@@ -301,11 +271,6 @@ namespace UnityEngine
         public Collider collider
         {
             get { return m_Collider; }
-        }
-
-        internal Vector3 point
-        {
-            get { return m_Point; }
         }
 
         internal float distance
@@ -316,11 +281,6 @@ namespace UnityEngine
         public Vector2 textureCoord
         {
             get { return m_TextureCoord; }
-        }
-
-        internal Transform transform
-        {
-            get { return m_Collider != null ? m_Collider.transform : null; }
         }
     }
 }

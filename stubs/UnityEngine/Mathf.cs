@@ -7,9 +7,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Rad2Deg = 57.29578f;
-        internal const float Deg2Rad = (float)(Math.PI / 180.0);
         internal const float Infinity = float.PositiveInfinity;
-        internal const float NegativeInfinity = float.NegativeInfinity;
         internal const float Epsilon = float.Epsilon;
 
         public static float Abs(float f)
@@ -49,21 +47,6 @@ namespace UnityEngine
             return (float)Math.Atan(f);
         }
 
-        internal static float Atan2(float y, float x)
-        {
-            return (float)Math.Atan2(y, x);
-        }
-
-        internal static float Asin(float f)
-        {
-            return (float)Math.Asin(f);
-        }
-
-        internal static float Acos(float f)
-        {
-            return (float)Math.Acos(f);
-        }
-
         public static float Sqrt(float f)
         {
             return (float)Math.Sqrt(f);
@@ -72,16 +55,6 @@ namespace UnityEngine
         public static float Pow(float f, float p)
         {
             return (float)Math.Pow(f, p);
-        }
-
-        internal static float Exp(float power)
-        {
-            return (float)Math.Exp(power);
-        }
-
-        internal static float Log(float f)
-        {
-            return (float)Math.Log(f);
         }
 
         public static float Min(float a, float b)
@@ -99,25 +72,7 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
-        internal static int Max(int a, int b)
-        {
-            return a > b ? a : b;
-        }
-
         public static float Clamp(float value, float min, float max)
-        {
-            if (value < min)
-            {
-                return min;
-            }
-            if (value > max)
-            {
-                return max;
-            }
-            return value;
-        }
-
-        internal static int Clamp(int value, int min, int max)
         {
             if (value < min)
             {
@@ -140,32 +95,6 @@ namespace UnityEngine
             return (int)Math.Floor(f);
         }
 
-        internal static float Floor(float f)
-        {
-            return (float)Math.Floor(f);
-        }
-
-        internal static float Ceil(float f)
-        {
-            return (float)Math.Ceiling(f);
-        }
-
-        internal static int CeilToInt(float f)
-        {
-            return (int)Math.Ceiling(f);
-        }
-
-        // Unity rounds halves to the even neighbour.
-        internal static float Round(float f)
-        {
-            return (float)Math.Round(f, MidpointRounding.ToEven);
-        }
-
-        internal static int RoundToInt(float f)
-        {
-            return (int)Math.Round(f, MidpointRounding.ToEven);
-        }
-
         internal static float Sign(float f)
         {
             return f >= 0f ? 1f : -1f;
@@ -176,20 +105,6 @@ namespace UnityEngine
             return from + (to - from) * Clamp01(t);
         }
 
-        internal static float LerpUnclamped(float from, float to, float t)
-        {
-            return from + (to - from) * t;
-        }
-
-        internal static float InverseLerp(float from, float to, float value)
-        {
-            if (from == to)
-            {
-                return 0f;
-            }
-            return Clamp01((value - from) / (to - from));
-        }
-
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Math.Abs(target - current) <= maxDelta)
@@ -197,39 +112,6 @@ namespace UnityEngine
                 return target;
             }
             return current + Sign(target - current) * maxDelta;
-        }
-
-        internal static float Repeat(float t, float length)
-        {
-            return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
-        }
-
-        internal static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-
-        internal static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            return delta;
-        }
-
-        internal static float LerpAngle(float from, float to, float t)
-        {
-            return from + DeltaAngle(from, to) * Clamp01(t);
-        }
-
-        internal static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = t * t * (3f - 2f * t);
-            return from + (to - from) * t;
         }
     }
 }

@@ -48,11 +48,6 @@ namespace UnityEngine
             EngineLoop.StopCoroutines(this, methodName);
         }
 
-        internal void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutines(this, null);
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);

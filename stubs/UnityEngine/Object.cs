@@ -9,11 +9,8 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static long nextSerial;
-
         internal string objectName = "";
         internal bool IsDestroyed;
-        internal long Serial = ++nextSerial;
 
         public string name
         {
@@ -71,7 +68,6 @@ namespace UnityEngine
         {
             Object copy = (Object)MemberwiseClone();
             copy.IsDestroyed = false;
-            copy.Serial = ++nextSerial;
             return copy;
         }
 

@@ -58,7 +58,7 @@ namespace UnityEngine
                     continue;
                 }
                 Vector3 point = ray.GetPoint(distance);
-                hits.Add(new RaycastHit(collider, point, distance, collider.TextureCoordAt(point)));
+                hits.Add(new RaycastHit(collider, distance, collider.TextureCoordAt(point)));
             }
             // A stable sort, so colliders at the same distance keep their creation order.
             List<RaycastHit> sorted = new List<RaycastHit>(hits.Count);
@@ -135,29 +135,6 @@ namespace UnityEngine
             float v = size.y != 0f ? (local.y - lo.y) / size.y : 0f;
             return new Vector2(Mathf.Clamp01(u), Mathf.Clamp01(v));
         }
-
-        // The world axis-aligned box around a local box moved by the transform (its 8 corners).
-        internal static Bounds LocalToWorldBounds(Transform transform, Bounds localBox)
-        {
-            Vector3 lo = localBox.min;
-            Vector3 hi = localBox.max;
-            Vector3 first = transform.TransformPoint(lo);
-            Vector3 min = first;
-            Vector3 max = first;
-            for (int corner = 1; corner < 8; corner++)
-            {
-                Vector3 local = new Vector3(
-                    (corner & 1) != 0 ? hi.x : lo.x,
-                    (corner & 2) != 0 ? hi.y : lo.y,
-                    (corner & 4) != 0 ? hi.z : lo.z);
-                Vector3 world = transform.TransformPoint(local);
-                min = Vector3.Min(min, world);
-                max = Vector3.Max(max, world);
-            }
-            Bounds result = new Bounds();
-            result.SetMinMax(min, max);
-            return result;
-        }
     }
 
     public class BoxCollider : Collider
@@ -183,7 +160,7 @@ namespace UnityEngine
 
         internal override bool TryGetWorldBounds(out Bounds worldBounds)
         {
-            worldBounds = LocalToWorldBounds(transform, new Bounds(m_Center, m_Size));
+            worldBounds = RendererMaths.TransformBounds(transform, new Bounds(m_Center, m_Size));
             return true;
         }
 
@@ -200,12 +177,6 @@ namespace UnityEngine
 
         internal SphereCollider()
         {
-        }
-
-        internal Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
         }
 
         public float radius
@@ -303,7 +274,7 @@ namespace UnityEngine
                 worldBounds = default(Bounds);
                 return false;
             }
-            worldBounds = LocalToWorldBounds(transform, local);
+            worldBounds = RendererMaths.TransformBounds(transform, local);
             return true;
         }
 

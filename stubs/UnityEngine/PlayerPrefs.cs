@@ -103,25 +103,6 @@ namespace UnityEngine
             Set(key, new Entry { kind = Kind.Int, intValue = value });
         }
 
-        internal static float GetFloat(string key, float defaultValue = 0f)
-        {
-            lock (gate)
-            {
-                EnsureLoaded();
-                Entry e;
-                if (key != null && entries.TryGetValue(key, out e) && e.kind == Kind.Float)
-                {
-                    return e.floatValue;
-                }
-                return defaultValue;
-            }
-        }
-
-        internal static void SetFloat(string key, float value)
-        {
-            Set(key, new Entry { kind = Kind.Float, floatValue = value });
-        }
-
         public static string GetString(string key)
         {
             return GetString(key, "");

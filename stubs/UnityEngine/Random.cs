@@ -7,12 +7,6 @@ namespace UnityEngine
     {
         private static System.Random s_Generator = new System.Random();
 
-        // Restarts the sequence from a seed (for repeatable runs).
-        internal static void InitState(int seed)
-        {
-            s_Generator = new System.Random(seed);
-        }
-
         // A float in [0, 1], both ends included.
         internal static float value
         {

@@ -196,11 +196,6 @@ namespace UnityEngine
             }
         }
 
-        internal Vector3[] normals
-        {
-            get { return (Vector3[])normalArray.Clone(); }
-        }
-
         public Bounds bounds
         {
             get { return boundsValue; }

@@ -30,9 +30,6 @@ namespace UnityEngine
         // Row-major, bottom row first (y = 0 is the bottom of the image), as Unity orders pixels.
         internal Color32[] pixels;
 
-        // How many times Apply was called; nothing is uploaded anywhere.
-        internal int applyCount;
-
         internal Texture2D()
             : this(4, 4)
         {
@@ -121,9 +118,9 @@ namespace UnityEngine
             Array.Copy(colors, pixels, pixels.Length);
         }
 
+        // Nothing is uploaded anywhere.
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
         {
-            applyCount++;
         }
 
         public byte[] EncodeToPNG()
