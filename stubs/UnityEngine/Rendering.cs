@@ -209,18 +209,7 @@ namespace UnityEngine
                 boundsValue = new Bounds(new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
                 return;
             }
-            float minX = float.MaxValue, minY = float.MaxValue, minZ = float.MaxValue;
-            float maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue;
-            foreach (Vector3 v in vertexArray)
-            {
-                minX = Math.Min(minX, v.x);
-                minY = Math.Min(minY, v.y);
-                minZ = Math.Min(minZ, v.z);
-                maxX = Math.Max(maxX, v.x);
-                maxY = Math.Max(maxY, v.y);
-                maxZ = Math.Max(maxZ, v.z);
-            }
-            boundsValue = RendererMaths.FromMinMax(minX, minY, minZ, maxX, maxY, maxZ);
+            boundsValue = RendererMaths.Enclose(vertexArray);
         }
 
         // Vertex normals: the area-weighted sum of the normals of the triangles using each vertex.
@@ -429,19 +418,12 @@ namespace UnityEngine
             {
                 return new Bounds(transform.position, new Vector3(0f, 0f, 0f));
             }
-            float minX = float.MaxValue, minY = float.MaxValue, minZ = float.MaxValue;
-            float maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue;
-            foreach (Vector3 local in positions)
+            Vector3[] points = new Vector3[positions.Length];
+            for (int i = 0; i < points.Length; i++)
             {
-                Vector3 p = useWorldSpace ? local : transform.TransformPoint(local);
-                minX = Math.Min(minX, p.x);
-                minY = Math.Min(minY, p.y);
-                minZ = Math.Min(minZ, p.z);
-                maxX = Math.Max(maxX, p.x);
-                maxY = Math.Max(maxY, p.y);
-                maxZ = Math.Max(maxZ, p.z);
+                points[i] = useWorldSpace ? positions[i] : transform.TransformPoint(positions[i]);
             }
-            return RendererMaths.FromMinMax(minX, minY, minZ, maxX, maxY, maxZ);
+            return RendererMaths.Enclose(points);
         }
 
         internal override void OnClonedFrom(Object original, Func<Object, Object> remap)
@@ -468,27 +450,29 @@ namespace UnityEngine
 
     internal static class RendererMaths
     {
-        internal static Bounds FromMinMax(float minX, float minY, float minZ, float maxX, float maxY, float maxZ)
-        {
-            return new Bounds(
-                new Vector3((minX + maxX) * 0.5f, (minY + maxY) * 0.5f, (minZ + maxZ) * 0.5f),
-                new Vector3(maxX - minX, maxY - minY, maxZ - minZ));
-        }
-
         // The axis-aligned box around the 8 corners of a local box put through the transform.
         internal static Bounds TransformBounds(Transform t, Bounds local)
         {
             Vector3 c = local.center;
             Vector3 e = local.extents;
-            float minX = float.MaxValue, minY = float.MaxValue, minZ = float.MaxValue;
-            float maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue;
+            Vector3[] corners = new Vector3[8];
             for (int i = 0; i < 8; i++)
             {
-                Vector3 corner = new Vector3(
+                corners[i] = t.TransformPoint(new Vector3(
                     c.x + ((i & 1) != 0 ? e.x : -e.x),
                     c.y + ((i & 2) != 0 ? e.y : -e.y),
-                    c.z + ((i & 4) != 0 ? e.z : -e.z));
-                Vector3 p = t.TransformPoint(corner);
+                    c.z + ((i & 4) != 0 ? e.z : -e.z)));
+            }
+            return Enclose(corners);
+        }
+
+        // The axis-aligned box around points (at least one).
+        internal static Bounds Enclose(Vector3[] points)
+        {
+            float minX = float.MaxValue, minY = float.MaxValue, minZ = float.MaxValue;
+            float maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue;
+            foreach (Vector3 p in points)
+            {
                 minX = Math.Min(minX, p.x);
                 minY = Math.Min(minY, p.y);
                 minZ = Math.Min(minZ, p.z);
@@ -496,7 +480,9 @@ namespace UnityEngine
                 maxY = Math.Max(maxY, p.y);
                 maxZ = Math.Max(maxZ, p.z);
             }
-            return FromMinMax(minX, minY, minZ, maxX, maxY, maxZ);
+            return new Bounds(
+                new Vector3((minX + maxX) * 0.5f, (minY + maxY) * 0.5f, (minZ + maxZ) * 0.5f),
+                new Vector3(maxX - minX, maxY - minY, maxZ - minZ));
         }
     }
 }
