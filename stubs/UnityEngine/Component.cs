@@ -32,6 +32,11 @@ namespace UnityEngine
             }
         }
 
+        // Called by AddComponent once the component is on its GameObject (not for a clone).
+        internal virtual void OnAdded()
+        {
+        }
+
         public T GetComponent<T>()
         {
             return (object)owner == null ? default(T) : owner.GetComponent<T>();

@@ -115,6 +115,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
+            c.OnAdded();
             MonoBehaviour mb = c as MonoBehaviour;
             if ((object)mb != null)
             {

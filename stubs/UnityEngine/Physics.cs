@@ -146,6 +146,17 @@ namespace UnityEngine
         {
         }
 
+        // As in Unity, a box added beside a MeshFilter that holds a mesh takes the mesh's bounds.
+        internal override void OnAdded()
+        {
+            MeshFilter filter = GetComponent<MeshFilter>();
+            if (filter != null && filter.sharedMesh != null)
+            {
+                m_Center = filter.sharedMesh.bounds.center;
+                m_Size = filter.sharedMesh.bounds.size;
+            }
+        }
+
         public Vector3 center
         {
             get { return m_Center; }

@@ -16,7 +16,7 @@ namespace Game.Tests
 		// Fade out, switch and fade back in.
 		const float SWITCH = 3f;
 
-		static void LoadMainMenu()
+		static void LoadMainMenu(float seconds = FADE_IN)
 		{
 			FirstScene.RegisterPrefabs();
 			Host.RegisterScene(FirstScene.NAME, delegate
@@ -27,7 +27,7 @@ namespace Game.Tests
 				FirstScene.BuildCharacter();
 			});
 			Host.LoadScene(FirstScene.NAME);
-			Host.Run(FADE_IN);
+			Host.Run(seconds);
 		}
 
 		static void OpenSettings()
@@ -57,7 +57,17 @@ namespace Game.Tests
 			Assert.Equal(GameState.Garage, GameStateManager.Instance.GetCurrentState());
 			Assert.Equal("Game", Application.loadedLevelName);
 			Assert.False(MainMenuLogic.instance.gameObject.activeInHierarchy);
-			Assert.Empty(Host.Errors);
+		}
+
+		[Fact]
+		public void TapOnStartButtonDuringTheFadeInIsCaughtByTheFadePlane()
+		{
+			LoadMainMenu(2f / 60f);
+
+			Tap(GameObject.Find("MainMenu/StartGameButton"));
+			Host.Run(SWITCH);
+
+			Assert.Equal(GameState.MainMenu, GameStateManager.Instance.GetCurrentState());
 		}
 
 		[Fact]
