@@ -30,10 +30,7 @@ public static class FirstScene
 	public static void RegisterPrefabs()
 	{
 		RegisterCharacterPositions();
-
-		GameObject loader = Host.NewPrefab("CircleLoader");
-		loader.AddComponent<MeshRenderer>();
-		loader.AddComponent<CircleLoader>();
+		RegisterCircleLoader();
 
 		// The queue on the menu builds its cars from these.
 		CarPrefabs.RegisterCarPrefabs();
@@ -57,6 +54,14 @@ public static class FirstScene
 			positions[i] = Child(prefab, anchors[i], new Vector3(-300, -150, -20)).transform;
 		}
 		prefab.AddComponent<CharacterPositions>().characterPositions = positions;
+	}
+
+	/// <summary>The loading circle that LoadingScreen.ShowCircleLoader shows at a scene switch.</summary>
+	public static void RegisterCircleLoader()
+	{
+		GameObject loader = Host.NewPrefab("CircleLoader");
+		loader.AddComponent<MeshRenderer>();
+		loader.AddComponent<CircleLoader>();
 	}
 
 	public static void Build()

@@ -63,7 +63,6 @@ namespace Game.Tests
 			Assert.Equal(1, car.addOnCount);
 			Assert.True(IssueManager.GetFullIssuesList()[0].isFixed);
 			Assert.Equal("none", IssueManager.GetCurrentWantedAddonName());
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]

@@ -80,7 +80,6 @@ namespace Game.Tests
 			Assert.Equal("AddOn22", addOnAgain.name);
 			Assert.Equal(addOnPosition, addOnAgain.localPosition);
 			Assert.Equal(painted, PaintTexture(1).GetPixels32());
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]
@@ -99,7 +98,6 @@ namespace Game.Tests
 			Assert.Equal(GameState.Garage, GameStateManager.Instance.GetCurrentState());
 			Assert.NotNull(second.GetComponentInChildren<Customer>());
 			Assert.Same(Backyard.instance.transform, first.transform.parent);
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]
@@ -136,7 +134,6 @@ namespace Game.Tests
 			Assert.Equal("Front16Group", again.GetCarPart(CarPartType.Front).name);
 			Assert.Equal(0, again.GetAddOnsGroup().childCount);
 			Assert.NotEqual(painted, PaintTexture(2).GetPixels32());
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]
@@ -158,7 +155,6 @@ namespace Game.Tests
 			Assert.Same(Backyard.instance.transform, again.transform.parent);
 			Assert.Equal("Front1Group", again.GetCarPart(CarPartType.Front).name);
 			Assert.True(File.Exists(Path.Combine(dataPath, "CC2.png")));
-			Assert.Empty(Host.Errors);
 		}
 	}
 }

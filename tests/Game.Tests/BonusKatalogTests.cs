@@ -79,7 +79,6 @@ namespace Game.Tests
 			Host.Run(BOOK_CLOSED);
 
 			Assert.Null(ShopScaffold.Book());
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]

@@ -30,10 +30,13 @@ namespace Game.Tests
 			RestoreStatics();
 		}
 
+		/// <summary>Fails the test in which a script threw.</summary>
 		public virtual void Dispose()
 		{
+			List<Exception> errors = Host.Errors.ToList();
 			Host.Reset(dataPath);
 			try { Directory.Delete(dataPath, true); } catch (IOException) { }
+			Assert.Empty(errors);
 		}
 
 		/// <summary>

@@ -150,7 +150,6 @@ namespace Game.Tests
 			Host.Run(1f);
 			Assert.False(CapIsOpen(car));
 			Assert.Null(GameObject.Find("FuelTankMeter"));
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]
@@ -173,7 +172,6 @@ namespace Game.Tests
 			Host.Run(1f);
 			Assert.False(CapIsOpen(car));
 			Assert.Null(GameObject.Find("BatteryChargeMeter"));
-			Assert.Empty(Host.Errors);
 		}
 
 		[Theory]

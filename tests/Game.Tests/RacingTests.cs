@@ -72,7 +72,6 @@ namespace Game.Tests
 			Car car = CustomCarPool.Instance.GetCar(1);
 			Assert.Equal("CustomCarPool", car.transform.parent.name);
 			Assert.Null(car.GetComponent<RaceCarController>());
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]

@@ -45,7 +45,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Every prefab the garage and its customer cycle load: car, parts, wheels, customer,
-		/// issue bubbles, the exit scene with the till, the character positions, the coin.
+		/// issue bubbles, the exit scene with the till, the character positions, the coin, the
+		/// loading circle of a scene switch.
 		/// </summary>
 		public static void RegisterGaragePrefabs()
 		{
@@ -55,6 +56,7 @@ namespace Game.Tests
 			RegisterExitScenePrefab();
 			RegisterCharacterPositionsPrefab();
 			RegisterPaymentPrefabs();
+			FirstScene.RegisterCircleLoader();
 		}
 
 		#region The "Game" scene

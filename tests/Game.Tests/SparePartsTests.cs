@@ -63,7 +63,6 @@ namespace Game.Tests
 			Assert.Equal(car.transform.Find("BaseLine/CarParts"), front.transform.parent);
 			Assert.True(oldFront == null);
 			Assert.True(IsFixed(IssueType.ReplaceCarFront));
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]

@@ -51,7 +51,6 @@ namespace Game.Tests
 
 			Host.Run(BOX_REFILLED);
 			Assert.Equal("Back10Group", ShopScaffold.OnSale("Back").product.prefabPartName);
-			Assert.Empty(Host.Errors);
 		}
 
 		[Fact]
