@@ -264,7 +264,7 @@ public class Engine : MonoBehaviour {
 	public bool SolveEngine(float amount) {
 		bool solved = false;
 		engineSolveTimer -= amount;
-		// Same countdown as the fan, 3 units, reset by FixEngine after each solve.
+		// Same countdown as the fan, 3 units, reset by FixEngine.
 		if (engineSolveTimer < 0) {
 			FixEngine(Vector3.zero);
 			solved = true;
@@ -283,7 +283,6 @@ public class Engine : MonoBehaviour {
 			IndicateThisIssueIsSolved(engineIssueBubbles, "Fan");
         }
         fanReallyIsBroken = false;
-        brokenFan = true;
         fanSolveTimer = fanSolveTimerLegacy;
 	}
     
@@ -299,7 +298,6 @@ public class Engine : MonoBehaviour {
 			IndicateThisIssueIsSolved(engineIssueBubbles, "Engine");
         }
         engineReallyIsBroken = false;
-        brokenEngine = true;
         engineSolveTimer = engineSolveTimerLegacy;
 	}
 	

@@ -216,15 +216,20 @@ public class EngineJunk : TouchHandler
 				"oncomplete",
 				"End"
 			}));
+			this.currentFingerId = 7777;
 		}
-		// Reset on every end or cancel, including other fingers, so the part is free again.
-		this.currentFingerId = 7777;
 	}
 
 	private void End()
 	{
 		this.vibrate = false;
 		UnityEngine.Object.Destroy(this._gameObject, 1f);
+	}
+
+	protected override void OnDestroy()
+	{
+		EngineEventManager.Instance.EngineEvent -= new EngineEventManager.EngineEventHandler(this.OnEngineEvent);
+		base.OnDestroy();
 	}
 
 	protected override void OnEndedTouch(GenericTouch touch, int fingerId)

@@ -104,7 +104,7 @@ public class EnginePart : MonoBehaviour
 		if (!inited)
 			Init();
 		collider.isTrigger = true;
-		if (!gameObject.name.Contains("ENGINE") || !gameObject.name.Contains("FAN"))
+		if (!gameObject.name.Contains("ENGINE") && !gameObject.name.Contains("FAN"))
 			dragDropper.onDragDropperEvent += OnDragDropperEvent;
 
 		menuItem = GetComponent<ScrollMenuItem>();
@@ -240,7 +240,7 @@ public class EnginePart : MonoBehaviour
 		dragDropper = GetComponent<DragDropper>();
 		if (dragDropper == null)
 		{
-			if (!typen.Contains("ENGINE") || !typen.Contains("FAN"))
+			if (!typen.Contains("ENGINE") && !typen.Contains("FAN"))
 			{
 				dragDropper = gameObject.AddComponent<DragDropper>();
 			}
@@ -280,7 +280,7 @@ public class EnginePart : MonoBehaviour
 				}
 				break;
 			case DragDropEvent.Drag:
-				if (typen == "TOOL" && !gameObject.name.Contains("Charger"))
+				if (typen == "TOOL" && !gameObject.name.Contains("Charger") && !gameObject.name.Contains("wrench"))
 				{
 					engine.SetPourCollidersTo(true);
 					OpenLidConnectedToThisObject();

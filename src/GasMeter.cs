@@ -12,11 +12,11 @@ public class GasMeter : MonoBehaviour {
 	
 	public void Animate(bool animate)
 	{
-		// Each true call starts a new coroutine without checking for a running one, and each
-		// resets the angle to 0.
+		// Each true call replaces a running coroutine with a new one and resets the angle to 0.
 		if(animate)
 		{
-			StartCoroutine(AnimationRoutine());
+			StopCoroutine("AnimationRoutine");
+			StartCoroutine("AnimationRoutine");
 		}
 		else
 		{

@@ -116,7 +116,7 @@ public class OilTankMeter : TouchHandler {
 	
 	protected override void OnBeganTouch(GenericTouch touch, int fingerId) {
 		// A second finger can't take over the stick while another holds it.
-		if(fingerId != currentFingerId){
+		if(currentFingerId == -7777){
 			RaycastHit hit;
 			Ray ray = Camera.main.ScreenPointToRay(touch.position);
 			if(Physics.Raycast(ray, out hit, 1000)){

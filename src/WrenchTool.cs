@@ -78,6 +78,7 @@ public class WrenchTool : MonoBehaviour {
 	private void OnEngineEvent(string evt){
 		if (evt.Contains("Start")){
 			if (mecking){
+				mecking = false;
 				EndThisToolProcedure();
 			}
 		}
@@ -246,8 +247,6 @@ public class WrenchTool : MonoBehaviour {
 	private void EndThisToolProcedure(){
 		dropLean = true;
 		rotateStatic = false;
-		
-		FallOffScreenAndRemove();
 		
 		FallOffScreenAndRemove();
 	}

@@ -47,8 +47,13 @@ public class CoolerTankMeter : MonoBehaviour
 		// Example: a fill of 0.5 gives an offset of 0.45 - 0.45 * 0.5 = 0.225.
 		currentTextureOffsetY = minTextureOffset-(total*fillPercentage);
 		
-		// A tiny Simulate call primes the particle system without starting the spray.
-		overFill.Simulate(0.0001f, false);
+		// Before Start this only stores the offset, which Start shows; after it the materials
+		// show it at once. A tiny Simulate call primes the particle system without starting the
+		// spray.
+		if(gasLayer1 != null)
+			SetMeterTo(fillPercentage);
+		if(overFill != null)
+			overFill.Simulate(0.0001f, false);
 	}
 	public void UpdateMeter(float toPercentage)
 	{

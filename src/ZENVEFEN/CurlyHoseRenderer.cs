@@ -36,9 +36,8 @@ namespace ZENVEFEN
 		
 					for(int i = 0; i < segments; i++) 
 		        	{
-						// Time runs from 0 up to (segments-1)/segments, so the final point is just
-						// short of the spline end.
-						time = (float)i / (float)segments;
+						// Time runs from 0 to 1, so the final point is the spline end.
+						time = (float)i / (float)(segments - 1);
 						lineRenderer.SetPosition(i, spline.Interp(time));
 		        	}
 	        }

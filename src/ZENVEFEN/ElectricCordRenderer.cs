@@ -28,11 +28,10 @@ namespace ZENVEFEN
 				
 				iTween.CRSpline spline = new iTween.CRSpline(hosePath);	
         		
-					// Sample i/100 stops short of 1, so the last point is slightly before the path
-					// end.
+					// Samples run from 0 to 1, so the last point is the path end.
 					for(int i = 0; i < segments; i++) 
 		        	{
-						time = (float)i / (float)segments;
+						time = (float)i / (float)(segments - 1);
 						lineRenderer.SetPosition(i, spline.Interp(time));
 		        	}
 	        }

@@ -148,7 +148,7 @@ namespace ZENVEFEN
 				{
 					case TouchPhase.Began:
 					
-						if(!pickedUpHandle)
+						if(!pickedUpHandle && !releasing)
 						{
 							Ray ray = Camera.main.ScreenPointToRay(gTouch.position);
 							RaycastHit hitInfo;
@@ -339,15 +339,15 @@ namespace ZENVEFEN
 				
 				yield return null;
 				
-				// Speeds up in the first quarter and slows in the last, growing 5% or shrinking 5%
-				// a frame, for an eased drift.
+				// Speeds up in the first quarter and slows in the last, growing 5% a frame or
+				// shrinking 5% every 60th of a second, for an eased drift.
 				if(elapsedTime < 0.25F)
 				{
 					multiplier *= 1.05F;
 				}
 				else if(elapsedTime > 0.75F)
 				{
-					multiplier *= 0.95F;
+					multiplier *= Mathf.Pow(0.95F, Time.deltaTime * 60F);
 				}
 				else
 				{

@@ -139,9 +139,8 @@ public class IssueBubble : TouchHandler
 			// camera's z. Appear() later puts back orgPos and the saved rotation.
 			this.transform.localPosition = new Vector3(318.4957f,244.797f,Camera.main.transform.position.z + 20);
 			this.additionalTailRotation = new Vector3(0,0,166);
-			// The saved value is the bubble's own local rotation, not the tail's. Appear() copies
-			// it back onto the tail and the <Path1> child.
-			oldRotationOfTail = this.transform.localRotation;
+			// Appear() copies the tail's saved rotation back onto the tail and the <Path1> child.
+			oldRotationOfTail = this.transform.FindChild("Bubbla/BubbleSplineTail").localRotation;
 			this.transform.FindChild("Bubbla/BubbleSplineTail").localRotation = Quaternion.Euler(additionalTailRotation);
 			this.transform.FindChild("Bubbla/<Path1>").localRotation = Quaternion.Euler(additionalTailRotation);
 			

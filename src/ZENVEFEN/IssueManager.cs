@@ -102,9 +102,7 @@ namespace ZENVEFEN
 
 		public static IssueType[] GenerateSpecificIssuesForEngine()
 		{
-			// The array has nine slots but only eight are filled. The last slot keeps the enum's
-			// default (value 0), and a Known issue is created for it as well.
-			IssueType[] _issues = new IssueType[9];
+			IssueType[] _issues = new IssueType[8];
 			_issues[0] = IssueType.LowCharge;
 			_issues[1] = IssueType.LowOnMotorOil;
 			_issues[2] = IssueType.LowOnWindshieldWasherFluid;
@@ -358,10 +356,8 @@ namespace ZENVEFEN
 			{
 				if(majorIssues[i].type == MajorIssueType.OutOfPowerOrGassoling)
 				{
-					if(IsThisAnIssue(IssueType.LowOnGas))
+					if(majorIssues[i].issues.Exists(_issue => _issue.type == IssueType.LowOnGas))
 					{
-						// The prefab is picked from the live issues list, not the major issue's
-						// own entries.
 						_issueBubbleObject = (GameObject)Instantiate(Resources.Load("IssueBubbles/IssueBubbleOutOfGasoline"));
 					}
 					else

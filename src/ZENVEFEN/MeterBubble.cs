@@ -60,9 +60,7 @@ namespace ZENVEFEN {
                 WobbleMeter();
 
             } else if (currentAngle > meterMinAngle) {
-                // Past the empty end the angle is stored with up to 5° of jitter, so IsAtMin
-                // rarely holds after this.
-                currentAngle = meterMinAngle + Random.Range(-5f, 5f);
+                currentAngle = meterMinAngle;
                 WobbleMeter();
             } else {
                 meter.transform.localEulerAngles = Vector3.forward * currentAngle;

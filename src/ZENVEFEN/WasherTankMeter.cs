@@ -48,10 +48,13 @@ public class WasherTankMeter : MonoBehaviour
 	
 	public void SetStartValue(float fillPercentage) {
 		float totalTextureMove = minTextureOffset - maxTextureOffset;
-		// Example: at 0.5 fill the offset is 0.9 − 0.25·0.5 = 0.775. This only stores the value,
-		// and the materials pick it up on the next SetMeterTo.
+		// Example: at 0.5 fill the offset is 0.9 − 0.25·0.5 = 0.775. Before Start this only stores
+		// the value, which Start shows; after it the materials show it at once.
 		currentTextureOffsetY = minTextureOffset - (totalTextureMove * fillPercentage);
-		overFill.Simulate(0.0001f);
+		if(gasLayer1 != null)
+			SetMeterTo(fillPercentage);
+		if(overFill != null)
+			overFill.Simulate(0.0001f);
 	}	
 	
 	public void UpdateMeter(float toPercentage) {

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using EngineHost;
 using UnityEngine;
 using Xunit;
@@ -43,13 +45,6 @@ namespace Game.Tests
 		static bool IsFixed(IssueType type)
 		{
 			return IssueManager.GetFullIssuesList().Single(i => i.type == type).isFixed;
-		}
-
-		/// <summary>Whether the SoundManager plays a clip of that name ("Motorer/..." or just the file name).</summary>
-		static bool Playing(string clip)
-		{
-			string name = clip.Substring(clip.LastIndexOf('/') + 1);
-			return SoundManager.Instance.GetComponentsInChildren<AudioSource>().Any(s => s.clip != null && s.clip.name == name && s.isPlaying);
 		}
 
 		/// <summary>
@@ -133,6 +128,10 @@ namespace Game.Tests
 
 			MouseDrag(ScreenOfTool("wrenchTOOL"), ScreenOf(Find("EngineWrenchLocation")), 4f);
 			Assert.True(IsFixed(IssueType.BrokenEngine));
+			// The fixed engine takes the new wrench no more.
+			Host.Run(2f);
+			MouseDrag(ScreenOfTool("wrenchTOOL"), ScreenOf(Find("EngineWrenchLocation")), 1f);
+			Assert.False(Playing("Motorrummet/Skiftnyckel"));
 
 			Tap(GameObject.Find("backButton(Clone)"));
 			Host.Run(LEAVE);
@@ -203,6 +202,54 @@ namespace Game.Tests
 			MouseDrag(ScreenOfTool("wrenchTOOL"), ScreenOf(Find("FanWrenchLocation")), 4f);
 
 			Assert.True(IsFixed(IssueType.BrokenFanBelt));
+			// The fixed fan takes the new wrench no more.
+			Host.Run(2f);
+			MouseDrag(ScreenOfTool("wrenchTOOL"), ScreenOf(Find("FanWrenchLocation")), 1f);
+			Assert.False(Playing("Motorrummet/Skiftnyckel"));
+		}
+
+		[Fact]
+		public void StartingTheEngineKnocksTheWrenchOffAndStopsItsRepair()
+		{
+			Garage garage = LoadGarageWithEngineIssues(IssueType.BrokenEngine);
+			OpenEngineRoom(garage);
+
+			// Let go on the engine, the wrench works on by itself until the key is turned.
+			MouseDrag(ScreenOfTool("wrenchTOOL"), ScreenOf(Find("EngineWrenchLocation")), 2f);
+			Tap(Find("keyhole"));
+			Host.Run(2f);
+
+			Assert.False(IsFixed(IssueType.BrokenEngine));
+		}
+
+		[Fact]
+		public void TankMetersShowAStartValueGivenBeforeOrAfterTheirStart()
+		{
+			Garage garage = LoadGarageWithEngineIssues(IssueType.LowOnMotorOil);
+			OpenEngineRoom(garage);
+
+			// After Start: the washer meter shows the new level at once (0.9 - 0.25 * 0.5).
+			GameObject washer = Engine.GetEngineGameObject().GetComponentInChildren<WasherTankMeter>().gameObject;
+			washer.GetComponent<WasherTankMeter>().SetStartValue(0.5f);
+			Assert.Equal(0.775f, washer.transform.Find("Layer/Effects/Gas1").GetComponent<Renderer>().material.mainTextureOffset.y, 3);
+
+			// Before Start: a cooler meter just added beside the tank keeps it and shows it when
+			// it starts (0.45 - 0.45 * 0.5).
+			GameObject cooler = Scaffold.Child(Find("coolerTank"), "newMeter");
+			Scaffold.Child(cooler, "Layer/Effects/Gas1").AddComponent<MeshRenderer>();
+			Scaffold.Child(cooler, "Layer/Effects/Gas2").AddComponent<MeshRenderer>();
+			cooler.AddComponent<CoolerTankMeter>().SetStartValue(0.5f);
+			Host.Step();
+			Assert.Equal(0.225f, cooler.transform.Find("Layer/Effects/Gas1").GetComponent<Renderer>().material.mainTextureOffset.y, 3);
+		}
+
+		[Fact]
+		public void TheEngineRoomsIssueSetHoldsNoPumpIssueButTheCharge()
+		{
+			IssueType[] issues = IssueManager.GenerateSpecificIssuesForEngine();
+
+			Assert.DoesNotContain(IssueType.LowOnGas, issues);
+			Assert.DoesNotContain(IssueManager.GetFullIssuesList(), i => i.type == IssueType.LowOnGas);
 		}
 
 		[Fact]
@@ -256,6 +303,32 @@ namespace Game.Tests
 
 			Host.Run(3f);
 			Assert.All(junk, j => Assert.True(j == null));
+			// The removed junk hears no more engine events.
+			Delegate engineEvent = (Delegate)typeof(EngineEventManager).GetField("EngineEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(EngineEventManager.Instance);
+			Assert.DoesNotContain(engineEvent.GetInvocationList(), d => d.Target is EngineJunk);
+		}
+
+		[Fact]
+		public void JunkIsLetGoByItsOwnFingerWhileAnotherTapsElsewhere()
+		{
+			Garage garage = LoadGarageWithEngineIssues(IssueType.JunkStuckInEngine);
+			OpenEngineRoom(garage);
+			EngineJunk junk = Engine.GetEngineGameObject().GetComponentsInChildren<EngineJunk>()[0];
+			Vector2 away = new Vector2(900, 650);
+
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, ScreenOf(junk.gameObject)));
+			Host.Step();
+			Touch held = Host.MakeTouch(0, TouchPhase.Stationary, away);
+			Host.SetTouches(held, Host.MakeTouch(1, TouchPhase.Began, new Vector2(10, 10)));
+			Host.Step();
+			Host.SetTouches(held, Host.MakeTouch(1, TouchPhase.Ended, new Vector2(10, 10)));
+			Host.Step();
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Ended, away));
+			Host.Step();
+			Host.SetTouches();
+			Host.Run(3f);
+
+			Assert.True(junk == null);
 		}
 
 		[Fact]
@@ -279,6 +352,17 @@ namespace Game.Tests
 			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Ended, ScreenOf(stick)));
 			Host.Step();
 			Host.SetTouches();
+			Host.Run(1.5f);
+			Assert.Equal(rest.y, stick.transform.position.y, 0);
+
+			// A second finger on the held stick does not take it: the first one's release drops it.
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, ScreenOf(stick)));
+			Host.Step();
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Stationary, ScreenOf(stick)), Host.MakeTouch(1, TouchPhase.Began, ScreenOf(stick)));
+			Host.Run(1.5f);
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Ended, ScreenOf(stick)), Host.MakeTouch(1, TouchPhase.Stationary, ScreenOf(stick)));
+			Host.Step();
+			Host.SetTouches(Host.MakeTouch(1, TouchPhase.Stationary, ScreenOf(stick)));
 			Host.Run(1.5f);
 			Assert.Equal(rest.y, stick.transform.position.y, 0);
 		}

@@ -89,6 +89,13 @@ namespace Game.Tests
 			return new Vector2(p.x, p.y);
 		}
 
+		/// <summary>Whether the SoundManager plays a clip of that name ("Motorer/..." or just the file name).</summary>
+		protected static bool Playing(string clip)
+		{
+			string name = clip.Substring(clip.LastIndexOf('/') + 1);
+			return SoundManager.Instance.GetComponentsInChildren<AudioSource>().Any(s => s.clip != null && s.clip.name == name && s.isPlaying);
+		}
+
 		protected static void Tap(GameObject target)
 		{
 			Host.Tap(ScreenOf(target));

@@ -145,6 +145,9 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("FuelTankMeter"));
 			Assert.True(car.GetAmountOfGasInTank() > 0.67f);
 			Assert.False(IssueManager.IsThisAnIssue(IssueType.LowOnGas));
+			// Shown again, as on the way out, the fixed issue keeps its petrol bubble.
+			IssueManager.ShowCustomerIssues();
+			Assert.Null(GameObject.Find("IssueBubbleOutOfPower(Clone)"));
 
 			Release(handle);
 			Host.Run(1f);
@@ -211,6 +214,14 @@ namespace Game.Tests
 			Host.Run(1f);
 			Assert.NotNull(GameObject.Find("FuelTankMeter"));
 			Assert.True(car.GetAmountOfGasInTank() > gas);
+
+			// The pump's needle asked to turn again turns as from a fresh start, at one speed (1/60
+			// degree more each frame: 7.75 degrees in 30 frames).
+			Transform needle = GameObject.Find(GAS_PUMP + "/Device/Body/GasMeter/Meter").transform;
+			needle.GetComponent<GasMeter>().Animate(true);
+			float angle = needle.eulerAngles.z;
+			Host.Frames(30);
+			Assert.InRange((angle - needle.eulerAngles.z + 360f) % 360f, 7f, 15f);
 
 			MoveTipTo(handle, cap + new Vector3(0, 100, 0));
 			Host.Run(1f);
@@ -290,6 +301,58 @@ namespace Game.Tests
 			Assert.False(CapIsOpen(car));
 			Assert.Null(GameObject.Find("FuelTankMeter"));
 			Assert.True(IssueManager.IsThisAnIssue(IssueType.LowOnGas));
+		}
+
+		[Fact]
+		public void ATouchWhileAForcedDropSpringsBackDoesNotPickTheHandleUp()
+		{
+			LoadPumpGarage();
+			Car car = LetCustomerInWith(IssueType.LowOnGas);
+			HoseHandle handle = Handle(GAS_PUMP);
+			PickUp(handle);
+			MoveTipTo(handle, CapPosition(car) + new Vector3(0, 100, 0));
+
+			handle.DropHandle();
+			Release(handle);
+			PickUp(handle);
+			Host.Run(1f);
+
+			Assert.False(CapIsOpen(car));
+			Assert.False(Playing("Pumpstationen/Bensin_tomgang"));
+		}
+
+		[Fact]
+		public void TheIdleHandleKeepsDriftingAtAHighFrameRate()
+		{
+			LoadPumpGarage();
+			LetCustomerInWith(IssueType.LowOnGas);
+			Transform handle = Handle(GAS_PUMP).transform;
+
+			Host.Run(2f, 1f / 240f);
+			float path = 0;
+			Vector3 last = handle.position;
+			for (int i = 0; i < 360; i++)
+			{
+				Host.Step(1f / 240f);
+				path += Vector3.Distance(last, handle.position);
+				last = handle.position;
+			}
+
+			Assert.True(path > 3f);
+		}
+
+		[Fact]
+		public void TheMeterBubbleDrainedPastEmptyIsAtItsMinimum()
+		{
+			GameObject bubble = new GameObject("MeterBubble");
+			Scaffold.Child(bubble, "Layer/Meter");
+			MeterBubble meter = bubble.AddComponent<MeterBubble>();
+			Host.Step();
+
+			Host.SetKey(KeyCode.M, true);
+			Host.Run(4f);
+
+			Assert.True(meter.IsAtMin());
 		}
 
 		[Fact]
