@@ -129,23 +129,23 @@ public class CarAddOn : MonoBehaviour
         float angle = Mathf.Atan((deltaPosition.y) / (deltaPosition.x)) * 57.29578F;
         float diffAngle = angle - lastAngle;
         // Crossing the vertical makes the raw difference jump by about 180. For example, going
-        // from 80 to -80 gives a raw -160, which becomes -20.
+        // from 80 to -80 gives a raw -160, which becomes 20.
         if (angle < 0f && lastAngle > 0f)
         {
             if (diffAngle < -90f)
             {
-                diffAngle = -180f - diffAngle;
+                diffAngle = 180f + diffAngle;
             }
         }
         else if (angle > 0f && lastAngle < 0f)
         {
             if (diffAngle > 90f)
             {
-                diffAngle = 180f - diffAngle;
+                diffAngle = diffAngle - 180f;
             }
             else
             {
-                diffAngle = lastAngle - angle;
+                diffAngle = angle - lastAngle;
             }
         }
 

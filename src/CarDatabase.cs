@@ -78,40 +78,32 @@ public class CarDatabase:ScriptableObject
 
 	private CarData[] GetAllNonCustomCars()
 	{
-		// Assumes exactly four names start with "Custom"; any other count leaves null slots or
-		// overflows the array.
-		CarData[] currentDatas = new CarData[_carDatas.Count-4];
-		int added = 0;
+		List<CarData> currentDatas = new List<CarData>();
 
 		for(int i = 0; i < _carDatas.Count;i++)
 		{
 			if(!_carDatas[i].name.StartsWith("Custom"))
 			{
-				currentDatas[added] = _carDatas[i];
-				added ++;
+				currentDatas.Add(_carDatas[i]);
 			}
 		}
 
-		return currentDatas;
+		return currentDatas.ToArray();
 	}
 	
 	public CarData[] GetCustomCarData()
 	{
-		// Fixed at four slots; more than four custom cars throws, fewer leaves nulls.
-		CarData[] currentDatas = new CarData[4];
-		
-		int added = 0;
+		List<CarData> currentDatas = new List<CarData>();
 
 		for(int i = 0; i < _carDatas.Count; i++)
 		{
 			if(_carDatas[i].name.StartsWith("Custom"))
 			{
-				currentDatas[added] = _carDatas[i];
-				added ++;
+				currentDatas.Add(_carDatas[i]);
 			}
 		}
 
-		return currentDatas;
+		return currentDatas.ToArray();
 	}
 
 	public CarData GetCarData(string name)

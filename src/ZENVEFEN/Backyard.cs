@@ -120,7 +120,8 @@ namespace ZENVEFEN {
 					Transform prevDriver = customCars[previousSelectedCarIndex].gameObject.GetComponentInChildren<Customer>().transform;
 
 					HOTween.To(prevDriver, 0.5f, new TweenParms().Prop("localScale", new Vector3(0, 0, 1)).Ease(EaseType.EaseInBack).OnComplete(delegate() {
-						Destroy(prevDriver.gameObject);
+						if (prevDriver != driver.transform)
+							Destroy(prevDriver.gameObject);
 					}));
 
 					// Waits until the 0.5 s shrink has finished before the driver moves.
@@ -173,7 +174,7 @@ namespace ZENVEFEN {
 				int forwardBackward = targetCar.GetCustomCarNr() > 2 ? -1 : 1;
 				
 				for (int i = 0; i < wheelTransforms.Length; i++) {
-					Tweener tween = HOTween.To (wheelTransforms[i], 1f, new TweenParms().Prop("localRotation", wheelTransforms[i].localRotation.eulerAngles + forwardBackward * wheelRotation, true).Ease (EaseType.EaseInOutSine));
+					Tweener tween = HOTween.To (wheelTransforms[i], 1f, new TweenParms().Prop("localRotation", forwardBackward * wheelRotation, true).Ease (EaseType.EaseInOutSine));
 					tween.Play();
 				}
 			}

@@ -383,10 +383,9 @@ namespace ZENVEFEN {
 			}
 			Vector3 dif = frontWheelVec - backWheelVec;
 			
-			// Tan and Atan cancel, so the tilt in degrees is Rad2Deg times the raw ratio
-			// |dy|/|dx|, not the arctangent of the slope; for dy 10 and dx 100 that gives about
-			// 5.7. A zero dx divides by zero.
-			float angle = Mathf.Rad2Deg*(Mathf.Atan(Mathf.Tan((Mathf.Abs(dif.y)) / (Mathf.Abs(dif.x)))));
+			// The tilt in degrees is the arctangent of the slope |dy|/|dx|; for dy 10 and dx 100
+			// that gives about 5.7. A zero dx gives 90.
+			float angle = Mathf.Rad2Deg*(Mathf.Atan((Mathf.Abs(dif.y)) / (Mathf.Abs(dif.x))));
 			
 			// A higher back contact point tilts the body negative about Z, otherwise positive, so
 			// the larger wheel always lifts its own end.
@@ -447,8 +446,8 @@ namespace ZENVEFEN {
 		
 		public Bounds GetBounds(CarPartType carPartType) {
 			Bounds b = new Bounds(Vector3.zero, Vector3.zero);
-			// This turns every car collider on and leaves them on after returning. A missing part
-			// of the requested type throws.
+			// Every car collider is on just while the bounds are read. A missing part of the
+			// requested type throws.
 			SetCollidersEnabled(true);
 			
 			switch(carPartType) {
@@ -463,7 +462,7 @@ namespace ZENVEFEN {
 					break;
 			}
 			
-			
+			SetCollidersEnabled(false);
 			return b;
 		}
 		

@@ -120,12 +120,12 @@ namespace ZENVEFEN
             if (targetCar != null)
             {
                 Transform[] wheels = targetCar.GetWheelTransforms();
-                // Subtracting this adds 360 degrees about Z, one full wheel turn per slide.
+                // Negated, this adds 360 degrees about Z, one full wheel turn per slide.
                 Vector3 wheelRoll = -Vector3.forward * 360f;
 
                 for (int i = 0; i < wheels.Length; i++)
                 {
-                    Tweener roller = HOTween.To(wheels[i],duration, new TweenParms().Prop("localRotation", wheels[i].localRotation.eulerAngles - wheelRoll, true).Ease(EaseType.EaseInOutSine).Delay(delay));
+                    Tweener roller = HOTween.To(wheels[i],duration, new TweenParms().Prop("localRotation", -wheelRoll, true).Ease(EaseType.EaseInOutSine).Delay(delay));
                     roller.Play();
                 }
             }

@@ -257,8 +257,7 @@ namespace ZENVEFEN {
 			GameObject carPartObjectHit;
 			bool isOnCarBody = false;
 			int maxPossibleRetries = 20;
-			// Only misses use up a retry. A hit on some "Body" whose full check fails tries again
-			// without counting, so this loop can keep going for a long time.
+			// Every try uses up a retry, a hit on some "Body" whose full check fails as well.
 			while (maxPossibleRetries > 0 && !isOnCarBody) { // Try to find a point to allow to go through
 				
 				newDirtTrans.position = new Vector3 (UnityEngine.Random.Range (carPartBounds.min.x, carPartBounds.max.x),
@@ -277,6 +276,7 @@ namespace ZENVEFEN {
 						if (isOnCarBody) { // Just double check if it really is on CarBody
 							break; // We have a valid point
 						}
+						maxPossibleRetries--;
 					} else {
 						maxPossibleRetries--;
 					}

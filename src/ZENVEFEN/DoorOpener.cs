@@ -197,7 +197,7 @@ namespace ZENVEFEN
 				HOTween.To(	transform,
 						   	0.75f,
 						   	new TweenParms().Ease(EaseType.EaseOutBounce)
-									   .Prop("position",neutral)
+									   .Prop("localPosition",neutral)
 									   .OnComplete(()=>
 									   			   {
 									   						pickedUp = false;
@@ -246,7 +246,7 @@ namespace ZENVEFEN
 				HOTween.To(	transform,
 						   	0.75f,
 						   	new TweenParms().Ease(EaseType.EaseOutBounce)
-									   .Prop("position",neutral)
+									   .Prop("localPosition",neutral)
 									   .OnComplete(()=>
 									   			   {
 									   						pickedUp = false;

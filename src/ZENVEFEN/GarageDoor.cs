@@ -23,16 +23,19 @@ namespace ZENVEFEN
 		}
 		
 		public void Open() {
-			if(!isOpen && !moving)
+			// A move still running the other way is stopped and the door turns back.
+			if(!isOpen) {
+				StopCoroutine("MoveTo");
 				StartCoroutine("MoveTo", upPosition);
-			// isOpen is set even when a move is already running, so a call during movement flips
-			// the state without moving the door.
+			}
 			isOpen = true;
 		}
 		
 		public void Close() {
-			if(isOpen && !moving)
+			if(isOpen) {
+				StopCoroutine("MoveTo");
 				StartCoroutine("MoveTo", downPosition);
+			}
 			isOpen = false;
 		}
 		

@@ -333,7 +333,7 @@ namespace ZENVEFEN
 			rollIn = true;
 			float elapsedTime = 0.0f;
 			// Target is the current position minus half the scroll area, computed before the shift
-			// below. Example: area 800 wide, group at 0, so it starts at 400 and ends at 0.
+			// below. Example: area 800 wide, group at 0, so it starts at 400 and ends at -400.
 			targetPos = itemsGroup.position.x - scrollAreaLength/2;
 			
 				// start it totally out of the screen so it goes "in" and over the car

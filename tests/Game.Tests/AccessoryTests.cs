@@ -141,6 +141,13 @@ namespace Game.Tests
 			Assert.Equal(45f, addOn.transform.eulerAngles.z, 1);
 			Assert.Equal(Mathf.Sqrt(2f), addOn.transform.localScale.x, 2);
 
+			// Down below the first finger's level and back up, then over it to the left: the
+			// add-on follows the fingers round to 135 degrees.
+			MoveSecondFinger(first, ref second, Offset(first, 40, -40));
+			MoveSecondFinger(first, ref second, Offset(first, 40, 40));
+			MoveSecondFinger(first, ref second, Offset(first, -40, 40));
+			Assert.Equal(135f, addOn.transform.eulerAngles.z, 1);
+
 			// Spread far apart, the add-on grows to three times its size and no more.
 			MoveSecondFinger(first, ref second, Offset(first, 400, 400));
 			Assert.Equal(3f, addOn.transform.localScale.x, 2);

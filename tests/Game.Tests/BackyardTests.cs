@@ -101,6 +101,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ACarDrivingOutTurnsItsWheelsOnFromWhereTheyStand()
+		{
+			BackyardScaffold.LoadGarage();
+			BackyardScaffold.OpenBackyard();
+			Car car = BackyardScaffold.TakeCarToGarage(1);
+			BackyardScaffold.OpenBackyard();
+			Transform wheel = car.GetWheelTransforms()[0];
+			float before = wheel.localEulerAngles.z;
+
+			Host.Tap(Scaffold.ScreenOf(car.gameObject));
+			Host.Run(2.2f);
+
+			Assert.NotEqual(0f, before);
+			Assert.Equal(216f, (before - wheel.localEulerAngles.z + 720f) % 360f, 1);
+		}
+
+		[Fact]
 		public void ResetInTheSettingsForgetsTheCustomCars()
 		{
 			Garage garage = BackyardScaffold.LoadGarage();

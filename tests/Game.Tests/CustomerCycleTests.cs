@@ -46,9 +46,12 @@ namespace Game.Tests
 			Assert.All(waiting, c => Assert.NotNull(c.frame.GetComponentInChildren<Customer>()));
 			Car first = garage.customerQueue.positions[0].GetComponentInChildren<Car>();
 
-			// The entrance handle is dragged up and let go: the first car drives in.
+			// The entrance handle is dragged up and let go: the first car drives in, and the
+			// door, still opening when the car is in, closes.
+			Vector3 doorDown = garage.entranceDoor.transform.localPosition;
 			Car car = Scaffold.LetCustomerIn(garage);
 			Assert.Same(first, car);
+			Assert.InRange(Vector3.Distance(doorDown, garage.entranceDoor.transform.localPosition), 0f, 0.2f);
 			Assert.Same(car.GetComponentInChildren<Customer>(), Settings.currentCustomer);
 			Assert.Equal(new Vector3(0, -125, 0), car.transform.position);
 			Assert.Equal(new[] { GameEvent.StartedUninterruptableRoutine, GameEvent.CarEnteredGarage, GameEvent.EndedUninterruptableRoutine }, gameEvents);
@@ -146,6 +149,37 @@ namespace Game.Tests
 			Resources.Load(GameController.BONUS_KATALOG_DATA_PATH, typeof(BonusKatalogData));
 			Database.bonusKatalogData.GetRandomOwnedAddonName();
 			Assert.Equal(hearts + 15, Database.bonusKatalogData.GetHearts());
+		}
+
+		/// <summary>
+		/// Customers come in the cars that are not custom cars, whatever the number of custom
+		/// cars in the database.
+		/// </summary>
+		[Fact]
+		public void CustomersComeInTheOtherCarsWhateverTheNumberOfCustomCars()
+		{
+			CarDatabase cars = (CarDatabase)Resources.Load(GameController.CAR_DATABASE_PATH, typeof(CarDatabase));
+			CarData fifth = new CarData();
+			fifth.name = "CustomCar5";
+			cars.AddCarData(fifth);
+
+			Assert.Equal(5, cars.GetCustomCarData().Length);
+			for (int i = 0; i < 30; i++)
+			{
+				Assert.False(cars.GetRandomCarData().name.StartsWith("Custom"));
+			}
+		}
+
+		/// <summary>A car's bounds are read with its colliders on for the moment only.</summary>
+		[Fact]
+		public void ReadingACarPartsBoundsLeavesTheCarsCollidersOff()
+		{
+			Garage garage = Scaffold.LoadGarage();
+			Car car = Scaffold.LetCustomerIn(garage);
+
+			Assert.NotEqual(0f, car.GetBounds(CarPartType.Middle).size.x);
+
+			Assert.False(car.GetCarPart(CarPartType.Middle).collider.enabled);
 		}
 
 		/// <summary>
