@@ -123,37 +123,36 @@ public class AnimationController : MonoBehaviour {
 	//debug keyboard input
 	void Update()
 	{
-		// Each key checks the count one above its index, so the last clip in the list never gets a
-		// key.
-		if( Input.GetKeyDown(KeyCode.A) && aClips.Count > 1)
+		// Each key plays the clip at its index when the list holds it.
+		if( Input.GetKeyDown(KeyCode.A) && aClips.Count > 0)
 		{
 			PlayAnimation(aClips[0]);
 		}
 		
-		if( Input.GetKeyDown(KeyCode.S) && aClips.Count > 2)
+		if( Input.GetKeyDown(KeyCode.S) && aClips.Count > 1)
 		{
 			PlayAnimation(aClips[1]);
 		}
 		
-		if( Input.GetKeyDown(KeyCode.D) && aClips.Count > 3)
+		if( Input.GetKeyDown(KeyCode.D) && aClips.Count > 2)
 		{
 			PlayAnimation(aClips[2]);
 		}
 		
-		if( Input.GetKeyDown(KeyCode.F) && aClips.Count > 4)
+		if( Input.GetKeyDown(KeyCode.F) && aClips.Count > 3)
 		{
 			PlayAnimation(aClips[3]);
 		}
 		
-		if( Input.GetKeyDown(KeyCode.G) && aClips.Count > 5)
+		if( Input.GetKeyDown(KeyCode.G) && aClips.Count > 4)
 		{
 			PlayAnimation(aClips[4]);
 		}
-		if( Input.GetKeyDown(KeyCode.H) && aClips.Count > 6)
+		if( Input.GetKeyDown(KeyCode.H) && aClips.Count > 5)
 		{
 			PlayAnimation(aClips[5]);
 		}
-		if( Input.GetKeyDown(KeyCode.J) && aClips.Count > 7)
+		if( Input.GetKeyDown(KeyCode.J) && aClips.Count > 6)
 		{
 			PlayAnimation(aClips[6]);
 		}

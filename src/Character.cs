@@ -145,6 +145,8 @@ public class Character : TouchHandler
     // animationController; later enables re-place the character and reset the eyes.
     if (started)
     {
+      // A poke cut short by the disable left the collider off.
+      collider.enabled = true;
       PlaceCharacter();
 
       eyeLeftAnimator.ShowDefaultFrame();

@@ -205,6 +205,11 @@ public class DragDropper : TouchHandler
 			if (onDragDropperEvent != null)
 				onDragDropperEvent(DragDropEvent.Drop, _transform.localPosition);
 		}
+		else if (waitingForPickup == true && fingerId == touchID)
+		{
+			// Lifted before the pickup delay: the wait ends without a pickup.
+			waitingForPickup = false;
+		}
 	}
 	
 	IEnumerator WaitForPickupRoutine()
@@ -230,11 +235,12 @@ public class DragDropper : TouchHandler
 	}
 	
 	/// <summary>
-	/// Only clears the flag; no Drop event is sent.
+	/// Only clears the flags; no Drop event is sent.
 	/// </summary>
 	public void ForceDrop()
 	{
 		pickedUp = false;
+		twoFingers = false;
 	}
 	public void ForcePickUp(int _touchID)
 	{

@@ -124,7 +124,7 @@ public class SceneManager : MonoBehaviour
 		// over. The endpoints themselves never count. An unknown name returns -666, which never
 		// lies between two valid indices.
 		return (fromSceneIndex >= 0 && toSceneIndex >= 0 && fromSceneIndex < toSceneIndex && passSceneIndex > fromSceneIndex && passSceneIndex < toSceneIndex)
-		|| (fromSceneIndex > toSceneIndex && passSceneIndex > toSceneIndex && passSceneIndex < fromSceneIndex);
+		|| (toSceneIndex >= 0 && fromSceneIndex > toSceneIndex && passSceneIndex > toSceneIndex && passSceneIndex < fromSceneIndex);
     }
 
 	public static int GetHorizontalSceneIndex(string sceneName)
@@ -183,7 +183,7 @@ public class SceneManager : MonoBehaviour
 			scenesParent.gameObject.SetActive(enable);
 			gui.SetActive(enable);
 			navMenu.SetActive(enable);
-			if(enable)
+			if(enable && Settings.character != null)
 			{
 				Settings.character.PlaceCharacter();
 			}

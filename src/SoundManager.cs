@@ -116,7 +116,7 @@ using ZENVEFEN;
 	         if (looping){
 	            source.loop = true;
 	         }else{
-	            StartCoroutine (StopFinishedSoundRoutine(clipName, source.clip));
+	            StartCoroutine (StopFinishedSoundRoutine(clipName, source));
 	         }
 	      
 	         dictionaryAudios.Add(clipName, source);
@@ -131,16 +131,16 @@ using ZENVEFEN;
 	      }	
 
 	     /// <summary>
-	     /// After the clip length, stops the oldest sound with the same name if this key is still
-	     /// tracked; a sound already stopped or faded is left alone.
+	     /// After the clip has played at its pitch, stops this sound if its key is still tracked; a
+	     /// sound already stopped or faded is left alone.
 	     /// </summary>
-	     IEnumerator StopFinishedSoundRoutine(string clipName, AudioClip clip){
-	         yield return new WaitForSeconds(clip.length);
+	     IEnumerator StopFinishedSoundRoutine(string clipName, AudioSource source){
+	         yield return new WaitForSeconds(source.clip.length / source.pitch);
 	      
 	         if(dictionaryAudios.ContainsKey(clipName)){
-	            string[] splitstring = clipName.Split(new char[] {','});
-	            StopSound (splitstring[0]);
-	      
+	            source.Stop();
+	            Destroy(source);
+	            dictionaryAudios.Remove(clipName);
 	         }
 	      
 	      }

@@ -52,6 +52,8 @@ namespace ZENVEFEN {
 
         private static bool switchingState = false;
 
+        private bool switchInProgress = false;
+
         private static Vector3 mainMenuCameraPosition = new Vector3(0, 0, -3000);
 
         private static Vector3 backyardCameraPosition = new Vector3(0, 0, -3000);
@@ -92,6 +94,11 @@ namespace ZENVEFEN {
         }
 
         public void SwitchToState(GameState newState) {
+            // A switch runs to its end; a request while one is fading or loading is dropped.
+            if (switchInProgress) {
+                return;
+            }
+
             // Remembers where Backyard was entered from, except when coming from RaceTrackMenu, so
             // leaving Backyard does not lead back to the race menu.
             if (newState == GameState.Backyard && currentState != GameState.RaceTrackMenu) { // The mainMenu should not return to Backyard when user is at RaceTrackMenu
@@ -114,6 +121,7 @@ namespace ZENVEFEN {
         /// visible.
         /// </summary>
         private IEnumerator SwitchStateRoutine() {
+            switchInProgress = true;
             FadeScreen.Fade(0, 1, fadeSpeed, 5f);
 
             // Waits slightly longer than the fade, e.g. 1.1 s for a fade speed of 1, so the fade
@@ -148,6 +156,7 @@ namespace ZENVEFEN {
             yield return Resources.UnloadUnusedAssets();
 
             FadeScreen.Fade(1, 0, fadeSpeed, 5f);
+            switchInProgress = false;
         }
 
         private void SwitchState() {

@@ -19,7 +19,7 @@ namespace ZENVEFEN {
 		public ObjectFrame[] frameObjects;
 
 		public string defaultFrameName;
-		private int defaultFrameIndex;
+		private int defaultFrameIndex = -1;
 
 		private bool isInitialized = false;
 
@@ -69,8 +69,7 @@ namespace ZENVEFEN {
 			frameObjects = new ObjectFrame[_transform.GetChildCount()];
 			
 			if (defaultFrameName.Length > 0) {
-				// A name such as "f3" maps to index 2. With an empty name the index stays 0, not
-				// -1.
+				// A name such as "f3" maps to index 2. With an empty name the index stays -1.
 				defaultFrameIndex = int.Parse(defaultFrameName.Substring(1)) - 1;
 			}
 			
@@ -142,12 +141,14 @@ namespace ZENVEFEN {
 		public IEnumerator PlayAnimationRoutine(ObjectAnimation anim) {
 			
 			// Asks the running animation to stop and waits until its routine has finished before
-			// this one takes over.
+			// this one takes over; one that took over meanwhile is asked too. The frame left
+			// showing is hidden.
 			if (currentAnimation != null) {
-				currentAnimation.interrupted = true;
 				while (currentAnimation != null && currentAnimation.animating) {
+					currentAnimation.interrupted = true;
 					yield return null;
 				}
+				HideFrames();
 			}
 			
 			currentAnimation = anim;
@@ -180,7 +181,9 @@ namespace ZENVEFEN {
 
 				if (anim.defaultFrameOnEnd) {
 					HideFrames();
-					SetEnabled(frameObjects[defaultFrameIndex], true);
+					if (defaultFrameIndex != -1) {
+						SetEnabled(frameObjects[defaultFrameIndex], true);
+					}
 				}
 			}
 			else {
@@ -219,12 +222,22 @@ namespace ZENVEFEN {
 
 				if (anim.defaultFrameOnEnd) {
 					HideFrames();
-					SetEnabled(frameObjects[defaultFrameIndex], true);
+					if (defaultFrameIndex != -1) {
+						SetEnabled(frameObjects[defaultFrameIndex], true);
+					}
 				}
 			}
 
 			anim.animating = false;
 			currentAnimation = null;
+		}
+
+		// Deactivation stops the routine, so the animation it played is let go.
+		void OnDisable() {
+			if (currentAnimation != null) {
+				currentAnimation.animating = false;
+				currentAnimation = null;
+			}
 		}
 
 		void OnDestroy() {

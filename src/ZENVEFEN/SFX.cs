@@ -34,7 +34,7 @@ public class SFX{
 	public const string GENERAL_DREAM = "Allmant/Dreaming_of_winning";
 
 	public const string GENERAL_BUY = "Allmant/Buy_stuff";
-	public const string GENERAL_FANFARE = "GUI/Lasa_upp_nytt";
+	public const string GENERAL_FANFARE = "Allmant/Tada";
 
 	public const string GENERAL_CASH_REGISTER_OPEN = "Allmant/Cash_register";
 	public const string GENERAL_CASH_REGISTER_CLOSE = "Allmant/Cash_register_close";
@@ -96,7 +96,7 @@ public class SFX{
 	public const string GUI_ERROR_2 = "GUI/Fel_2";
 
 	public const string GUI_BUTTON_PRESS = "GUI/Knapptryck_1";
-	public const string GUI_UNLOCK_NEW_STUFF = "Allmant/Tada";
+	public const string GUI_UNLOCK_NEW_STUFF = "GUI/Lasa_upp_nytt";
 	public const string GUI_POP = "GUI/Popp";
 
 	/*

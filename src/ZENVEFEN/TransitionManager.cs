@@ -220,7 +220,7 @@ namespace ZENVEFEN{
 					// The true flag makes the target relative, so the rotation is added to the
 					// current one.
 					HOTween.To(wheelTransforms[i], duration, new TweenParms()
-					       .Prop("localRotation", wheelTransforms[i].localRotation.eulerAngles - wheelRotationVal, true)
+					       .Prop("localRotation", -wheelRotationVal, true)
 						   .Ease(Settings.animationCurves.horizontalTransitions)
 						   .Delay(0.5f));
 				}

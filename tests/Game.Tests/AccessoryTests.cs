@@ -163,6 +163,62 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATransitionDropsAnAddOnHeldWithTwoFingersAndNoFingerMovesItAfter()
+		{
+			Garage garage;
+			Car car = EnterAccessoryScene(out garage);
+			PartsMenuScaffold.DragFromMenu(PartsMenuScaffold.AddOnsMenu(), "AddOn22", OnCar(car));
+			CarAddOn addOn = AddOnsOn(car)[0];
+			Vector2 centre = Scaffold.ScreenOf(addOn.gameObject);
+			Vector2 first = Offset(centre, -20, 0);
+			Vector2 second = Offset(centre, 20, 0);
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, first));
+			Host.Step();
+			Touch held = Host.MakeTouch(0, TouchPhase.Stationary, first);
+			Touch held2 = Host.MakeTouch(1, TouchPhase.Stationary, second);
+			Host.SetTouches(held, Host.MakeTouch(1, TouchPhase.Began, second));
+			Host.Step();
+
+			// A third finger taps the entry scene's icon: the garage slides away.
+			Vector2 icon = Scaffold.ScreenOf(garage.navigatorMenu.transform.Find("Icons/Button0").gameObject);
+			Host.SetTouches(held, held2, Host.MakeTouch(2, TouchPhase.Began, icon));
+			Host.Step();
+			Host.SetTouches(held, held2, Host.MakeTouch(2, TouchPhase.Ended, icon));
+			Host.Step();
+			Vector3 dropped = addOn.transform.position;
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Moved, Offset(first, 0, 100), new Vector2(0, 100)), held2);
+			Host.Step();
+
+			Assert.Equal(dropped, addOn.transform.position);
+		}
+
+		[Fact]
+		public void WithAPickupDelayALiftedFingerEndsTheWaitAndTheNextTouchWaitsAgain()
+		{
+			FirstScene.BuildCamera();
+			GameObject box = new GameObject("Box");
+			box.transform.position = Camera.main.transform.position + new Vector3(0, 0, 100);
+			Scaffold.AddBox(box, new Vector3(60, 60, 10));
+			DragDropper dragDropper = box.AddComponent<DragDropper>();
+			dragDropper.SetPickupDelay(0.5f, 50f);
+			List<DragDropEvent> events = new List<DragDropEvent>();
+			dragDropper.onDragDropperEvent += (e, p) => events.Add(e);
+			Host.Step();
+			Vector2 at = Scaffold.ScreenOf(box);
+
+			Host.Tap(at);
+			Host.Run(1f);
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, at));
+			Host.Step();
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Stationary, at));
+			Host.Step();
+			Assert.Empty(events);
+
+			Host.Run(0.6f);
+			Assert.Equal(new[] { DragDropEvent.PickUp }, events);
+		}
+
+		[Fact]
 		public void OnALowEndSystemTheMenuLivesWhileInTheSceneAndANewAddOnReplacesTheLast()
 		{
 			Settings.IS_LOW_END_SYSTEM = true;

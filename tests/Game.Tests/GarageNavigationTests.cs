@@ -27,10 +27,14 @@ namespace Game.Tests
 		public void TappingAnIconSlidesTheGarageToThatSceneAndTheCharacterFollows()
 		{
 			Garage garage = StartGarageWithCar();
+			Transform wheel = Settings.currentCar.GetWheelTransforms()[0];
+			float wheelAngle = wheel.localEulerAngles.z;
 
 			Scaffold.TapIcon(garage, "Button1");
 			Assert.Equal(new[] { "began Entry>Pumps" }, transitions);
 			Host.Run(3f);
+			// The car's wheels roll on from where they stood, 600 + 150 degrees for one scene.
+			Assert.Equal(30f, (wheelAngle - wheel.localEulerAngles.z + 720f) % 360f, 1);
 
 			Assert.Equal(new[] { "began Entry>Pumps", "ended Entry>Pumps" }, transitions);
 			Assert.Equal(1, SceneManager.CURRENT_SCENE_INDEX);
@@ -83,6 +87,42 @@ namespace Game.Tests
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 			Assert.False(SceneManager.scenesParent.gameObject.activeInHierarchy);
 			Assert.False(garage.navigatorMenu.gameObject.activeInHierarchy);
+		}
+
+		[Fact]
+		public void ASwitchAskedForWhileTheGameSwitchesStatesIsDropped()
+		{
+			BackyardScaffold.LoadGarage();
+
+			// The fade catches a second tap; a second switch asked for in code is dropped.
+			Tap(BackyardScaffold.BackyardButton());
+			Host.Step();
+			GameStateManager.Instance.SwitchToState(GameState.MainMenu);
+			Host.Run(2 * BackyardScaffold.STATE_SWITCH_SECONDS);
+
+			Assert.Equal(GameState.Backyard, GameStateManager.Instance.GetCurrentState());
+			Assert.Equal(GameState.Garage, GameStateManager.Instance.GetPreviousState());
+		}
+
+		[Fact]
+		public void APokeCutShortByADisableLeavesTheCharacterPokeable()
+		{
+			Garage garage = Scaffold.LoadGarage();
+			Character character = garage.character;
+
+			Tap(character.gameObject);
+			Assert.False(character.collider.enabled);
+			character.gameObject.SetActive(false);
+			character.gameObject.SetActive(true);
+			Host.Run(1.5f);
+
+			Assert.True(character.collider.enabled);
+		}
+
+		[Fact]
+		public void OnTheWayToTheEngineRoomNoHorizontalSceneIsPassedOver()
+		{
+			Assert.False(SceneManager.IsPassOverScene(SceneManager.PAINT_SCENE, SceneManager.WASH_SCENE, Engine.ENGINE_SCENE_NAME));
 		}
 
 		[Fact]

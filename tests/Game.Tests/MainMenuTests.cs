@@ -60,6 +60,100 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFinishedOneShotStopsItselfAndNotAnEarlierLoopOfTheSameSound()
+		{
+			LoadMainMenu();
+
+			SoundManager.Instance.PlaySound("GUI/Knapptryck_1", true);
+			SoundManager.Instance.PlaySound("GUI/Knapptryck_1", false);
+			Host.Frames(3);
+
+			AudioSource[] playing = System.Array.FindAll(SoundManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.clip != null && s.clip.name == "Knapptryck_1" && s.isPlaying);
+			Assert.Single(playing);
+			Assert.True(playing[0].loop);
+		}
+
+		[Fact]
+		public void TheDebugKeyOfTheOnlyClipPlaysIt()
+		{
+			GameObject rig = new GameObject("Rig");
+			Animation animation = Scaffold.Child(rig, "ControllerMain").AddComponent<Animation>();
+			Host.AddAnimationClip(animation, "Wave", 1f);
+			rig.AddComponent<AnimationController>();
+			Host.Step();
+
+			Host.SetKey(KeyCode.A, true);
+			Host.Step();
+
+			Assert.True(animation.isPlaying);
+		}
+
+		static ObjectAnimation FrameAnimation(string name, bool loop, bool defaultFrameOnEnd, params int[] frames)
+		{
+			ObjectAnimation animation = new ObjectAnimation();
+			animation.name = name;
+			animation.loop = loop;
+			animation.defaultFrameOnEnd = defaultFrameOnEnd;
+			animation.animationFrames = new System.Collections.Generic.List<AnimationFrame>();
+			foreach (int index in frames)
+			{
+				AnimationFrame frame = new AnimationFrame();
+				frame.index = index;
+				frame.duration = 0.1f;
+				animation.animationFrames.Add(frame);
+			}
+			return animation;
+		}
+
+		/// <summary>
+		/// A frame animator (the faces' eyes and mouths) with no default frame: all frames start
+		/// hidden; a new animation stops the running one and hides its frame; a later request
+		/// stops one that took over meanwhile; a deactivation lets the running one go.
+		/// </summary>
+		[Fact]
+		public void AFrameAnimatorShowsOneAnimationAtATime()
+		{
+			GameObject eye = new GameObject("Eye");
+			Renderer[] frames = new Renderer[3];
+			for (int i = 0; i < frames.Length; i++)
+			{
+				frames[i] = Scaffold.Child(eye, "x" + (i + 1)).AddComponent<MeshRenderer>();
+			}
+			ObjectAnimator animator = eye.AddComponent<ObjectAnimator>();
+			animator.animatorIdentifier = "eye";
+			animator.defaultFrameName = "";
+			animator.objectAnimations.Add(FrameAnimation("Roll", true, false, 0, 1));
+			animator.objectAnimations.Add(FrameAnimation("Blink", false, true, 2));
+			Host.Step();
+			Assert.All(frames, f => Assert.False(f.enabled));
+
+			animator.PlayAnimation("Roll");
+			Host.Run(0.15f);
+			animator.PlayAnimation("Blink");
+			Host.Frames(3);
+			Assert.False(frames[1].enabled);
+			Assert.True(frames[2].enabled);
+			Host.Run(0.3f);
+			Assert.All(frames, f => Assert.False(f.enabled));
+
+			animator.PlayAnimation("Roll");
+			Host.Run(0.05f);
+			animator.PlayAnimation("Roll");
+			animator.PlayAnimation("Blink");
+			Host.Frames(5);
+			Assert.True(frames[2].enabled);
+			Host.Run(0.3f);
+
+			animator.PlayAnimation("Roll");
+			Host.Run(0.05f);
+			eye.SetActive(false);
+			eye.SetActive(true);
+			animator.PlayAnimation("Blink");
+			Host.Frames(3);
+			Assert.True(frames[2].enabled);
+		}
+
+		[Fact]
 		public void TapOnStartButtonDuringTheFadeInIsCaughtByTheFadePlane()
 		{
 			LoadMainMenu(2f / 60f);
