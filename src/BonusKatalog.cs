@@ -96,8 +96,8 @@ public class BonusKatalog : MonoBehaviour {
 	
 	/// <summary>
 	/// The left arrow is hidden on the first spread. The right arrow is hidden when the next spread
-	/// would run past the end. For example, with 40 products: page 0 gives 30 &gt; 40, so it is
-	/// shown; page 2 gives 60 &gt; 40, so it is hidden.
+	/// would start at or past the end. For example, with 40 products: page 0 gives 30 &gt;= 40,
+	/// false, so it is shown; page 2 gives 60 &gt;= 40, so it is hidden.
 	/// </summary>
 	public void RequestRendering(){
 		if(currentPage <= 0){
@@ -106,7 +106,7 @@ public class BonusKatalog : MonoBehaviour {
 			leftArrow.GetComponent<BonusKatalogPageArrow>().SetRendererAndCollidersTo(true);
 		}
 		
-		if(((currentPage + 2) * 15) > GetProductMatrixLength()){
+		if(((currentPage + 2) * 15) >= GetProductMatrixLength()){
 			rightArrow.GetComponent<BonusKatalogPageArrow>().SetRendererAndCollidersTo(false);
 		}else{
 			rightArrow.GetComponent<BonusKatalogPageArrow>().SetRendererAndCollidersTo(true);
@@ -131,8 +131,8 @@ public class BonusKatalog : MonoBehaviour {
 	}
 	
 	public void StepRightThroughPages(){
-		// Returns without changing anything when fewer than currentPage+3 products exist.
-		if(GetProductMatrixLength() < currentPage + 3){
+		// Returns without changing anything when no product lies past this spread.
+		if(GetProductMatrixLength() <= (currentPage + 2) * 15){
 			return;
 		}
 		currentPage +=2;
@@ -535,7 +535,7 @@ public class BonusKatalog : MonoBehaviour {
 				BoxCollider c = g.AddComponent<BoxCollider>();
 				c.size = new Vector3(150,150,1);
 			}else{
-				UnityEngine.Object.Destroy(g.GetComponent<Collider>());
+				UnityEngine.Object.DestroyImmediate(g.GetComponent<Collider>());
 				BoxCollider c = g.AddComponent<BoxCollider>();
 				c.size = new Vector3(150,150,1);
 			}

@@ -85,10 +85,11 @@ public class Payment : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
-		if (Input.GetKeyDown(KeyCode.Space)){
+		// The payment and reset keys are for testing in the editor only.
+		if (Application.isEditor && Input.GetKeyDown(KeyCode.Space)){
 			gameObject.GetComponent<Payment>().Pay(new Vector3(230f, -88f, -266f), new Vector3(-312f, -360f, -266f), new Vector3(0, 400, 0), 15, 1.337f, 0.1f);
 		}
-		if(Input.GetKeyDown(KeyCode.Return)){
+		if(Application.isEditor && Input.GetKeyDown(KeyCode.Return)){
 			Database.bonusKatalogData.SetHearts(0);
 		}
 

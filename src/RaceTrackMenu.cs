@@ -11,5 +11,5 @@ public class RaceTrackMenu : MonoBehaviour {
 		else { DestroyImmediate(gameObject); }
 	}
 	
-	private void OnDestroy() { instance = null; }
+	private void OnDestroy() { if (instance == this) { instance = null; } }
 }

@@ -673,9 +673,8 @@ public class Store : MonoBehaviour {
 				BoxCollider box =  g.AddComponent<BoxCollider>();
 				box.size = new Vector3(150f, 150f, 1f);
 				} else {
-					// Destroy is deferred, so for this frame both colliders exist; g.collider
-					// below may still return the old one.
-					Destroy(g.GetComponent<Collider>());
+					// Destroyed at once, so g.collider below is the new box.
+					DestroyImmediate(g.GetComponent<Collider>());
 					BoxCollider box =  g.AddComponent<BoxCollider>();
 					box.size = new Vector3(150f, 150f, 1f);
 					}

@@ -339,9 +339,9 @@ public class StorePopup : TouchHandler {
 
 
 		if(hit.collider.transform == this.no.transform) {
+			// UnPress raises the reward-ended event once the button is back.
 			if(clickTimerToLetPopUpDissapear < 0) {
 				this.PressButton(this.no);
-				Settings.gameController.ThrowGameEvent(GameEvent.ShowStoreRewardEnded);
 			}
 		} else if(hit.collider.transform == this.yes.transform) {
 			if(this.canBuy) {
@@ -355,7 +355,6 @@ public class StorePopup : TouchHandler {
 		} else if(hit.collider.transform.IsChildOf(no.transform)) {
 			if(clickTimerToLetPopUpDissapear < 0) {
 				this.PressButton(this.no);
-				Settings.gameController.ThrowGameEvent(GameEvent.ShowStoreRewardEnded);
 			}
 		} else if(hit.collider.transform.IsChildOf(yes.transform)) {
 			if(this.canBuy) {

@@ -113,13 +113,15 @@ namespace ZENVEFEN {
 				case RacingEvent.RaceStarted:
 					if (playerActivated) { 
 						function = ButtonFunction.GasPedal;
-						StartCoroutine(DrawAttentionRoutine());
+						StartCoroutine("DrawAttentionRoutine");
 					}
 						// Buttons of players who have not joined stay at None for the whole race.
 						break;
 				case RacingEvent.RaceCompleted:
 					function = ButtonFunction.None;
-					// Clearing this flag ends any running DrawAttentionRoutine loop.
+					// A DrawAttentionRoutine still running ends, and the flag is cleared for the
+					// next race.
+					StopCoroutine("DrawAttentionRoutine");
 					playerUsedAsGasPedal = false;
 					if (playerActivated) { speedometer.CoverUpMeter(true); }
 					StartCoroutine(RestartRoutine());

@@ -62,9 +62,13 @@ namespace Game.Tests
 			ShopScaffold.LoadExitScene();
 			Database.bonusKatalogData.SetHearts(25);
 			List<GameEvent> events = ShopScaffold.RecordGameEvents();
+			// The next product stands on a round collider: it is sized by the 150 by 150 box that
+			// replaces it, to the page's 100.
+			Host.NewPrefab("CarParts/Middles/Middle26Group").AddComponent<SphereCollider>().radius = 20;
 
 			OpenBookAtSecondSpread();
 			Assert.Equal(2, ShopScaffold.Book().GetCurrentPage());
+			Assert.Equal(100f / 150f, ShopScaffold.ShownProduct(PRODUCT + 1).transform.localScale.x, 3);
 			TapProduct(PRODUCT);
 			TapPopupButton("Yes");
 

@@ -100,6 +100,14 @@ namespace Game.Tests
 
 			int paid = 15 * bubbles.Length;
 			Assert.Equal(hearts + paid, Database.bonusKatalogData.GetHearts());
+			// The till's payment and reset keys are the editor's only.
+			Host.SetKey(KeyCode.Return, true);
+			Host.SetKey(KeyCode.Space, true);
+			Host.Step();
+			Host.SetKey(KeyCode.Return, false);
+			Host.SetKey(KeyCode.Space, false);
+			Host.Run(4f);
+			Assert.Equal(hearts + paid, Database.bonusKatalogData.GetHearts());
 			TextMesh ones = GameObject.Find("Heartometer").transform.Find("Numbers/nr5").GetComponent<TextMesh>();
 			Assert.Equal(((hearts + paid) % 10).ToString(), ones.text);
 			Assert.True(car == null);

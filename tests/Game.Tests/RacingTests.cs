@@ -75,6 +75,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASecondRaceMenuGoesAndLeavesTheFirstRegistered()
+		{
+			RacingScaffold.LoadGarage(1, false);
+			RacingScaffold.OpenRaceMenu();
+			RaceTrackMenu menu = RaceTrackMenu.instance;
+
+			new GameObject("RaceTrackMenu").AddComponent<RaceTrackMenu>();
+			Host.Step();
+
+			Assert.Same(menu, RaceTrackMenu.instance);
+		}
+
+		[Fact]
 		public void PlacesGoByArrivalAfterTheLastLapAndTheRaceResetsWithTheSamePlayers()
 		{
 			GoToTrack(2, false);

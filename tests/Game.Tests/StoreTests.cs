@@ -49,8 +49,12 @@ namespace Game.Tests
 			Assert.Contains(GameEvent.UpdateInventoryItems, events);
 			Assert.NotNull(GameObject.Find("StarBurst(Clone)"));
 
+			// The next part stands on a round collider: it is sized by the 150 by 150 box that
+			// replaces it, to the box's 59.
+			Host.NewPrefab("CarParts/Backs/Back10Group").AddComponent<SphereCollider>().radius = 20;
 			Host.Run(BOX_REFILLED);
 			Assert.Equal("Back10Group", ShopScaffold.OnSale("Back").product.prefabPartName);
+			Assert.Equal(59f / 150f, ShopScaffold.OnSale("Back").transform.localScale.x, 3);
 		}
 
 		[Fact]
@@ -102,9 +106,11 @@ namespace Game.Tests
 
 			OpenPopupFor("Wheel");
 			Assert.NotNull(ShopScaffold.ShownPopup());
+			List<GameEvent> events = ShopScaffold.RecordGameEvents();
 			TapPopupButton("No");
 
 			Assert.Null(ShopScaffold.ShownPopup());
+			Assert.Single(events, GameEvent.ShowStoreRewardEnded);
 			Assert.Equal(hearts, Database.bonusKatalogData.GetHearts());
 			Assert.False(Database.bonusKatalogData.DoesPlayerOwnThisItem("Wheel5"));
 			Assert.Equal("Wheel5", ShopScaffold.OnSale("Wheel").product.prefabPartName);
