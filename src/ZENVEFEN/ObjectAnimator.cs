@@ -180,10 +180,7 @@ namespace ZENVEFEN {
 				}
 
 				if (anim.defaultFrameOnEnd) {
-					HideFrames();
-					if (defaultFrameIndex != -1) {
-						SetEnabled(frameObjects[defaultFrameIndex], true);
-					}
+					ShowDefaultFrame();
 				}
 			}
 			else {
@@ -221,10 +218,7 @@ namespace ZENVEFEN {
 				}
 
 				if (anim.defaultFrameOnEnd) {
-					HideFrames();
-					if (defaultFrameIndex != -1) {
-						SetEnabled(frameObjects[defaultFrameIndex], true);
-					}
+					ShowDefaultFrame();
 				}
 			}
 
