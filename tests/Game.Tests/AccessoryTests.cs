@@ -124,18 +124,11 @@ namespace Game.Tests
 		{
 			Garage garage;
 			Car car = EnterAccessoryScene(out garage);
-			PartsMenuScaffold.DragFromMenu(PartsMenuScaffold.AddOnsMenu(), "AddOn22", OnCar(car));
-			CarAddOn addOn = AddOnsOn(car)[0];
-			Vector2 centre = Scaffold.ScreenOf(addOn.gameObject);
-			Vector2 first = Offset(centre, -20, 0);
+			Vector2 first, second;
+			CarAddOn addOn = FitAddOnAndHoldItWithTwoFingers(car, out first, out second);
 
-			// The first finger holds the add-on, the second goes down beside it and turns
-			// around the first: from 40 px right of it to 40 px right and 40 px up.
-			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, first));
-			Host.Step();
-			Vector2 second = Offset(centre, 20, 0);
-			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Stationary, first), Host.MakeTouch(1, TouchPhase.Began, second));
-			Host.Step();
+			// The second finger turns around the first: from 40 px right of it to 40 px right
+			// and 40 px up.
 			MoveSecondFinger(first, ref second, Offset(first, 40, 40));
 
 			Assert.Equal(45f, addOn.transform.eulerAngles.z, 1);
@@ -167,17 +160,10 @@ namespace Game.Tests
 		{
 			Garage garage;
 			Car car = EnterAccessoryScene(out garage);
-			PartsMenuScaffold.DragFromMenu(PartsMenuScaffold.AddOnsMenu(), "AddOn22", OnCar(car));
-			CarAddOn addOn = AddOnsOn(car)[0];
-			Vector2 centre = Scaffold.ScreenOf(addOn.gameObject);
-			Vector2 first = Offset(centre, -20, 0);
-			Vector2 second = Offset(centre, 20, 0);
-			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, first));
-			Host.Step();
+			Vector2 first, second;
+			CarAddOn addOn = FitAddOnAndHoldItWithTwoFingers(car, out first, out second);
 			Touch held = Host.MakeTouch(0, TouchPhase.Stationary, first);
 			Touch held2 = Host.MakeTouch(1, TouchPhase.Stationary, second);
-			Host.SetTouches(held, Host.MakeTouch(1, TouchPhase.Began, second));
-			Host.Step();
 
 			// A third finger taps the entry scene's icon: the garage slides away.
 			Vector2 icon = Scaffold.ScreenOf(garage.navigatorMenu.transform.Find("Icons/Button0").gameObject);
@@ -237,6 +223,24 @@ namespace Game.Tests
 
 			Scaffold.GoToScene(garage, SceneManager.PAINT_SCENE);
 			Assert.True(menu == null);
+		}
+
+		/// <summary>
+		/// Fits AddOn22 from the menu on the car, then a first finger holds it 20 px left of its
+		/// centre and a second goes down 20 px right of it.
+		/// </summary>
+		static CarAddOn FitAddOnAndHoldItWithTwoFingers(Car car, out Vector2 first, out Vector2 second)
+		{
+			PartsMenuScaffold.DragFromMenu(PartsMenuScaffold.AddOnsMenu(), "AddOn22", OnCar(car));
+			CarAddOn addOn = AddOnsOn(car)[0];
+			Vector2 centre = Scaffold.ScreenOf(addOn.gameObject);
+			first = Offset(centre, -20, 0);
+			second = Offset(centre, 20, 0);
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Began, first));
+			Host.Step();
+			Host.SetTouches(Host.MakeTouch(0, TouchPhase.Stationary, first), Host.MakeTouch(1, TouchPhase.Began, second));
+			Host.Step();
+			return addOn;
 		}
 
 		static Vector2 Offset(Vector2 p, float dx, float dy)
