@@ -524,7 +524,8 @@ public class BonusKatalog : MonoBehaviour {
 		float miny = constForStartpos; 
 		float maxy = -constForStartpos;
 		// An existing BoxCollider is measured as it is. Any other collider is replaced with a
-		// fixed 150x150 box.
+		// fixed 150x150 box, which is measured: the old collider stays until the end of the frame,
+		// where a wheel's script removal still finds it.
 		if(g.GetComponent<BoxCollider>() != null){
 			minx = g.collider.bounds.min.x;
 			maxx = g.collider.bounds.max.x;
@@ -535,14 +536,14 @@ public class BonusKatalog : MonoBehaviour {
 				BoxCollider c = g.AddComponent<BoxCollider>();
 				c.size = new Vector3(150,150,1);
 			}else{
-				UnityEngine.Object.DestroyImmediate(g.GetComponent<Collider>());
+				UnityEngine.Object.Destroy(g.GetComponent<Collider>());
 				BoxCollider c = g.AddComponent<BoxCollider>();
 				c.size = new Vector3(150,150,1);
 			}
-			minx = g.collider.bounds.min.x;
-			maxx = g.collider.bounds.max.x;
-			miny = g.collider.bounds.min.y;
-			maxy = g.collider.bounds.max.y;
+			minx = g.GetComponent<BoxCollider>().bounds.min.x;
+			maxx = g.GetComponent<BoxCollider>().bounds.max.x;
+			miny = g.GetComponent<BoxCollider>().bounds.min.y;
+			maxy = g.GetComponent<BoxCollider>().bounds.max.y;
 		}
 		width = maxx - minx;
 		height = maxy - miny;

@@ -86,6 +86,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnOwnedWheelOnASpreadLeavesTheWheelsAfterItToBuy()
+		{
+			ShopScaffold.LoadExitScene();
+			Database.bonusKatalogData.SetHearts(40);
+			// Pages 4 and 5 hold products 60..89: Wheel19 (72) is owned from the start and stands
+			// on its sphere collider; Wheel5 (76, 5 hearts) comes after it.
+			ShopScaffold.RegisterWheel("Wheel19");
+			const int WHEEL5 = 76;
+
+			OpenBookAtSecondSpread();
+			Tap(ShopScaffold.Book().transform.Find("ArrowRight").gameObject);
+			Host.Run(BUTTON_PRESSED);
+			Assert.Equal(4, ShopScaffold.Book().GetCurrentPage());
+			Buy(WHEEL5);
+
+			Assert.True(Database.bonusKatalogData.DoesPlayerOwnThisItem(WHEEL5));
+			Assert.Equal(35, Database.bonusKatalogData.GetHearts());
+		}
+
+		[Fact]
 		public void YesWithTooFewHeartsOrNoBuysNothing()
 		{
 			ShopScaffold.LoadExitScene();

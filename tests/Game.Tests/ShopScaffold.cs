@@ -198,7 +198,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A wheel as the garage's: Wheel, sphere collider and Rubber1.</summary>
-		private static void RegisterWheel(string name)
+		public static void RegisterWheel(string name)
 		{
 			GameObject wheel = Host.NewPrefab("CarParts/Wheels/" + name);
 			Scaffold.Child(wheel, "Rubber1");
