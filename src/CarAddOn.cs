@@ -112,7 +112,7 @@ public class CarAddOn : MonoBehaviour
                 // Atan gives only -90..90 degrees, so opposite finger directions share an angle.
                 // ScaleAndRotate corrects for the jump where the sign flips. When x is 0 the
                 // division gives infinity, which Atan turns into ±90.
-                lastAngle = Mathf.Atan((deltaPosition.y) / (deltaPosition.x)) * 57.29578F;
+                lastAngle = Mathf.Atan((deltaPosition.y) / (deltaPosition.x)) * Mathf.Rad2Deg;
                 lastSize = Mathf.Sqrt(Mathf.Pow(deltaPosition.x, 2f) + Mathf.Pow(deltaPosition.y, 2f));
 
                 break;
@@ -125,8 +125,7 @@ public class CarAddOn : MonoBehaviour
 
     void ScaleAndRotate(Vector3 deltaPosition)
     {
-        // 57.29578 converts radians to degrees.
-        float angle = Mathf.Atan((deltaPosition.y) / (deltaPosition.x)) * 57.29578F;
+        float angle = Mathf.Atan((deltaPosition.y) / (deltaPosition.x)) * Mathf.Rad2Deg;
         float diffAngle = angle - lastAngle;
         // Crossing the vertical makes the raw difference jump by about 180. For example, going
         // from 80 to -80 gives a raw -160, which becomes 20.

@@ -280,8 +280,8 @@ namespace ZENVEFEN
                     Vector2 uvOrigo = body.transform.InverseTransformPoint(Vector3.zero);
                     body.SetTextureOffset(uvOrigo);
                     body.SetTextureOffset2(uvOrigo);
-                    body.SetTextureScaleInv(0.00025f);
-                    body.SetTextureScale2Inv(0.001f);
+                    body.SetTextureScaleInv(PaintSceneLogic.CAR_TEXTURE_SCALE_1);
+                    body.SetTextureScale2Inv(PaintSceneLogic.CAR_TEXTURE_SCALE_2);
                     body.RefreshMesh();
                 }
             }
