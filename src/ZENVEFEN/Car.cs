@@ -1162,7 +1162,6 @@ namespace ZENVEFEN {
 		public void SaveAllCustomCarData() {
 			SaveCarData();
 			SaveCustomCarAddonsData();
-			int carNr = GetCustomCarNr();
 			// The texture is saved under index carNr-1, matching the one-based custom car numbers.
 			SaveCustomCarTexture();
 		}

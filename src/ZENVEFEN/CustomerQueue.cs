@@ -84,7 +84,7 @@ namespace ZENVEFEN
                     // into the slot.
                     Vector3 target = positions[i].position + positions[i].right*110f;
 
-                    HOTween.From((Component)(waitingCars[i].transform), 1, new TweenParms().Prop("position", target).Ease(EaseType.EaseInOutSine).Delay(waitTime));
+                    HOTween.From(waitingCars[i].transform, 1, new TweenParms().Prop("position", target).Ease(EaseType.EaseInOutSine).Delay(waitTime));
 
                     AnimateWheels(1f, waitTime, waitingCars[i]);
                 }

@@ -185,7 +185,7 @@ namespace ZENVEFEN {
 			
 			// Throws if the car has no part of this type, because carPart is used below without a
 			// null check.
-			CarPart carPart = (CarPart)attachedCar.GetCarPart (type);
+			CarPart carPart = attachedCar.GetCarPart (type);
 			
 			List<RageSpline> carPartBodySplines = CreateCarPartBodyCollider (carPart);
 			

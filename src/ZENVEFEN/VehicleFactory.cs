@@ -107,9 +107,7 @@ namespace ZENVEFEN
 		{
 			GameObject carObj = Instantiate (Resources.Load ("CarParts/Car"), spawnPoint, Quaternion.identity) as GameObject;
 			
-			Car car = carObj.GetComponent<Car>();
-
-			return car;		
+			return carObj.GetComponent<Car>();
 		}
 
 		static public Vehicle CreateNewVehicle (VehicleType type)
@@ -118,9 +116,7 @@ namespace ZENVEFEN
 			
 			case VehicleType.Car:
 				GameObject carObj = Instantiate( Resources.Load("CarParts/Car"), spawnPoint, Quaternion.identity) as GameObject;
-				Car car = carObj.GetComponent<Car>();
-
-				return car;
+				return carObj.GetComponent<Car>();
 
 
 			}

@@ -186,9 +186,7 @@ namespace ZENVEFEN
 			float value 		= rubbersGroup.localScale.x;
 			// Example: a scale of 1.04 gives (1.04 - 0.83) / 0.42 = 0.5. Values outside 0..1 are
 			// possible after WobbleScale.
-			float rate = (value - MIN_SCALE) / scale_diff;
-			
-			return rate;
+			return (value - MIN_SCALE) / scale_diff;
 		}
 		
 		public float GetScale()
