@@ -978,14 +978,14 @@ namespace ZENVEFEN {
 			// The span of the union of both boxes on X is compared with the sum of their widths;
 			// the boxes overlap only when the span is shorter. Z is ignored, so bodies at
 			// different depths still count as overlapping.
-			float maxMaxDist = Mathf.Abs(Mathf.Max(_collider.bounds.max.x, _collider2.bounds.max.x) - Mathf.Min(_collider.bounds.min.x, _collider2.bounds.min.x));
+			float spanX = Mathf.Abs(Mathf.Max(_collider.bounds.max.x, _collider2.bounds.max.x) - Mathf.Min(_collider.bounds.min.x, _collider2.bounds.min.x));
 			// The same union-span test is repeated on Y.
-			float minMinDist = Mathf.Abs(Mathf.Max(_collider.bounds.max.y, _collider2.bounds.max.y) - Mathf.Min(_collider.bounds.min.y, _collider2.bounds.min.y));
+			float spanY = Mathf.Abs(Mathf.Max(_collider.bounds.max.y, _collider2.bounds.max.y) - Mathf.Min(_collider.bounds.min.y, _collider2.bounds.min.y));
 			
-			float bounds1XYSum = _collider.bounds.size.x + _collider2.bounds.size.x;
-			float bounds2XYSum = _collider.bounds.size.y + _collider2.bounds.size.y;
+			float sizeSumX = _collider.bounds.size.x + _collider2.bounds.size.x;
+			float sizeSumY = _collider.bounds.size.y + _collider2.bounds.size.y;
 
-			if(maxMaxDist < bounds1XYSum && minMinDist < bounds2XYSum)
+			if(spanX < sizeSumX && spanY < sizeSumY)
 				intersect = true;
 			
 			_collider.enabled = currentEnabled;
