@@ -628,16 +628,16 @@ namespace ZENVEFEN {
 		{
 			// The brush is centred on the point. For example, a 32×32 brush at y 100 covers rows
 			// 84-115.
-			float brush_delta_x = brush.texture.height/2.0f;
-			float brush_delta_y = brush.texture.width/2.0f;
+			float halfBrushHeight = brush.texture.height/2.0f;
+			float halfBrushWidth = brush.texture.width/2.0f;
 
 			int count = 0;
-			for (int targetY = (int)(point.y - brush_delta_x); targetY < (int)(point.y - brush_delta_x) + brush.texture.height; ++targetY)
+			for (int targetY = (int)(point.y - halfBrushHeight); targetY < (int)(point.y - halfBrushHeight) + brush.texture.height; ++targetY)
 			{
-				for (int targetX = (int)(point.x - brush_delta_y); targetX < (int)(point.x - brush_delta_y) + brush.texture.width; ++targetX)
+				for (int targetX = (int)(point.x - halfBrushWidth); targetX < (int)(point.x - halfBrushWidth) + brush.texture.width; ++targetX)
 				{
-					int brushX = targetX - (int)(point.x - brush_delta_y);
-					int brushY = targetY - (int)(point.y - brush_delta_x);
+					int brushX = targetX - (int)(point.x - halfBrushWidth);
+					int brushY = targetY - (int)(point.y - halfBrushHeight);
 					Color brushColor = brush.texture.GetPixel(brushX,brushY);
 					// Texels with near-zero alpha are skipped so transparent brush areas leave the
 					// stencil untouched.
@@ -655,18 +655,18 @@ namespace ZENVEFEN {
 
 		private void AddToTextureWithRepeatingTextureBrush(Texture2D stencil, Brush brush, Vector2 point)
 		{
-			float brush_delta_x = brush.texture.height/2.0f;
-			float brush_delta_y = brush.texture.width/2.0f;
+			float halfBrushHeight = brush.texture.height/2.0f;
+			float halfBrushWidth = brush.texture.width/2.0f;
 
-			for (int targetY = (int)(point.y - brush_delta_x); targetY < (int)(point.y - brush_delta_x) + brush.texture.height; ++targetY)
+			for (int targetY = (int)(point.y - halfBrushHeight); targetY < (int)(point.y - halfBrushHeight) + brush.texture.height; ++targetY)
 			{
-				for (int targetX = (int)(point.x - brush_delta_y); targetX < (int)(point.x - brush_delta_y) + brush.texture.width; ++targetX)
+				for (int targetX = (int)(point.x - halfBrushWidth); targetX < (int)(point.x - halfBrushWidth) + brush.texture.width; ++targetX)
 				{
 					// Sampling is offset by the point modulo the brush size, so the pattern stays
 					// fixed to the texture instead of moving with the finger. For example, x 70 on
 					// a 32-wide brush shifts sampling by 6.
-					int brushX = targetX - (int)(point.x - brush_delta_y) + (int)(point.x % brush.texture.width);
-					int brushY = targetY - (int)(point.y - brush_delta_x) + (int)(point.y % brush.texture.height);
+					int brushX = targetX - (int)(point.x - halfBrushWidth) + (int)(point.x % brush.texture.width);
+					int brushY = targetY - (int)(point.y - halfBrushHeight) + (int)(point.y % brush.texture.height);
 					Color brushColor = brush.texture.GetPixel(brushX,brushY);
 					if (brushColor.a > 0.01f)
 					{
