@@ -92,7 +92,7 @@ namespace ZENVEFEN{
 		private void AnimateTransition(float duration, Vector3 transitionToPosition, int fromSceneIndex, int toSceneIndex){
 			// Only this tween carries OnComplete, so it alone ends the transition and updates the
 			// current scene index.
-			Tweener xTweener = HOTween.To(SceneManager.scenesParent, duration, 
+			Tweener scenesTweener = HOTween.To(SceneManager.scenesParent, duration, 
 			                              new TweenParms()
 								       			.Prop("position", transitionToPosition, false)							       
 							           			.Ease(Settings.animationCurves.horizontalTransitions)
@@ -102,13 +102,13 @@ namespace ZENVEFEN{
 
 			// The pumps parent moves by the same absolute position so it stays aligned with the
 			// scenes.
-			Tweener yTweener = HOTween.To(SceneManager.pumpsParent, duration, new TweenParms()
+			Tweener pumpsTweener = HOTween.To(SceneManager.pumpsParent, duration, new TweenParms()
 										  .Prop("position", transitionToPosition, false)							       
 							           	  .Ease(Settings.animationCurves.horizontalTransitions)
 							              .Delay(0.5f));
 						
-			xTweener.Play();
-			yTweener.Play();
+			scenesTweener.Play();
+			pumpsTweener.Play();
 		}
 
 		private bool engineInterrupted = false;
