@@ -27,7 +27,7 @@ public class AsyncSceneLoader : MonoBehaviour {
 		}
 	}
 
-	public static void BeginLoadingScene2(string sceneName) {
+	public static void BeginLoadingSceneSingle(string sceneName) {
 		if (async == null) {
 			async = Application.LoadLevelAsync(sceneName);
 			async.allowSceneActivation = true; //these scenes can be activated instantly, exit transition is shown while loading (like a loading screen)
