@@ -521,17 +521,17 @@ public class Character : TouchHandler
     yield return null;
     yield return null;
 
-    var elapsedTime1 = 0f;
-    var elapsedTime2 = 0f;
+    var idleElapsedTime = 0f;
+    var blinkElapsedTime = 0f;
 
-    var waitTime1 = Random.Range(5f, 7f);
-    var waitTime2 = Random.Range(3f, 5f);
+    var idleWaitTime = Random.Range(5f, 7f);
+    var blinkWaitTime = Random.Range(3f, 5f);
 
     while (true)
     {
       // An idle animation runs every 5 to 7 seconds, only when nothing else is playing; the timer
       // resets either way, so a busy character skips that turn.
-      if (elapsedTime1 >= waitTime1)
+      if (idleElapsedTime >= idleWaitTime)
       {
         if (!animationController.IsPlaying())
         {
@@ -539,11 +539,11 @@ public class Character : TouchHandler
           animationController.PlayAnimation(idleAnimations[rand]);
         }
 
-        elapsedTime1 = 0;
-        waitTime1 = Random.Range(5f, 7f);
+        idleElapsedTime = 0;
+        idleWaitTime = Random.Range(5f, 7f);
       }
 
-      if (elapsedTime2 >= waitTime2)
+      if (blinkElapsedTime >= blinkWaitTime)
       {
         // Blinks every 3 to 5 seconds, and only when neither eye is animating, so both eyes stay
         // in step.
@@ -553,13 +553,13 @@ public class Character : TouchHandler
           eyeRightAnimator.PlayAnimation("Blink");
         }
 
-        elapsedTime2 = 0;
-        waitTime2 = Random.Range(3f, 5f);
+        blinkElapsedTime = 0;
+        blinkWaitTime = Random.Range(3f, 5f);
       }
 
       yield return null;
-      elapsedTime1 += Time.deltaTime;
-      elapsedTime2 += Time.deltaTime;
+      idleElapsedTime += Time.deltaTime;
+      blinkElapsedTime += Time.deltaTime;
     }
   }
 
