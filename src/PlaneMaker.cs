@@ -30,7 +30,7 @@ public class PlaneMaker : MonoBehaviour
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         var go = new GameObject("GeneratedPlane", typeof(MeshRenderer), typeof(MeshFilter));
-        MeshFilter mf = go.GetComponent<MeshFilter>() as MeshFilter;
+        MeshFilter mf = go.GetComponent<MeshFilter>();
         mf.mesh = mesh;
         go.renderer.material = new Material(Shader.Find(shader));
         go.renderer.material.color = color;
@@ -65,7 +65,7 @@ public class PlaneMaker : MonoBehaviour
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         var go = new GameObject("GeneratedPlane", typeof(MeshRenderer), typeof(MeshFilter));
-        MeshFilter mf = go.GetComponent<MeshFilter>() as MeshFilter;
+        MeshFilter mf = go.GetComponent<MeshFilter>();
         mf.mesh = mesh;
         // The material is loaded from a Resources path and replaces any shader-based colouring.
         go.renderer.material = Resources.Load("Paint/Material/PaintOnMe") as Material;

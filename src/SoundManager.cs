@@ -36,7 +36,7 @@ using ZENVEFEN;
 	   
 		void Start()
 		{
-			musicAudioSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+			musicAudioSource = gameObject.AddComponent<AudioSource>();
 			musicAudioSource.loop = true;
 			// The first PlayMusic with "MainTheme" finds this clip already assigned and only
 			// starts it if it is not playing.
@@ -107,7 +107,7 @@ using ZENVEFEN;
 	         // on the comma, so clip names must not contain one.
 	         clipName += ","+counter;
 	         
-	         AudioSource source = gameObject.AddComponent<AudioSource>() as AudioSource;
+	         AudioSource source = gameObject.AddComponent<AudioSource>();
 	      
 	         source.clip = SFX.Load(tmpClipName);
 	         

@@ -75,7 +75,7 @@ namespace ZENVEFEN{
 
 			// The parents move opposite to the target scene: target index 3 with an offset of x
 			// gives position (-3x, 0, 0).
-			Vector3 transitionToPosition = sceneOffset * (float)((fromSceneIndex + steps)) * -1;
+			Vector3 transitionToPosition = sceneOffset * (fromSceneIndex + steps) * -1;
 
 			// Colliders stay off for the whole move; nothing here turns them back on.
 			if(Settings.currentCar != null){
