@@ -90,10 +90,10 @@ namespace ZENVEFEN {
             // A zero scale can't be tweened From zero, so it is grown To one instead. Either way,
             // isUp only becomes true once the half-second tween has finished.
             if (transform.localScale == Vector3.zero) {
-                Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", new Vector3(Vector3.one.x, Vector3.one.y, Vector3.one.z)).OnComplete(() => { isUp = true; }));
+                Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", Vector3.one).OnComplete(() => { isUp = true; }));
 
             } else {
-                Holoville.HOTween.HOTween.From(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)).OnComplete(() => { isUp = true; }));
+                Holoville.HOTween.HOTween.From(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", Vector3.zero).OnComplete(() => { isUp = true; }));
             }
         }
 
@@ -102,10 +102,10 @@ namespace ZENVEFEN {
             isUp = false;
 
             if (selfDestruct) {
-                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)).OnComplete(this.SelfDestruct));
+                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", Vector3.zero).OnComplete(this.SelfDestruct));
 
             } else {
-                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)));
+                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", Vector3.zero));
             }
         }
 

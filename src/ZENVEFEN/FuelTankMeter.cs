@@ -60,10 +60,10 @@ namespace ZENVEFEN {
 
         public void Appear() {
             if (transform.localScale == Vector3.zero) {
-                Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", new Vector3(Vector3.one.x, Vector3.one.y, Vector3.one.z)).OnComplete(() => { isUp = true; }));
+                Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", Vector3.one).OnComplete(() => { isUp = true; }));
 
             } else {
-                Holoville.HOTween.HOTween.From(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)).OnComplete(() => { isUp = true; }));
+                Holoville.HOTween.HOTween.From(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", Vector3.zero).OnComplete(() => { isUp = true; }));
             }
         }
 
@@ -71,10 +71,10 @@ namespace ZENVEFEN {
             isUp = false;
 
             if (selfDestruct) {
-                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)).OnComplete(SelfDestruct));
+                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", Vector3.zero).OnComplete(SelfDestruct));
 
             } else {
-                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)));
+                Holoville.HOTween.HOTween.To(transform, .25f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", Vector3.zero));
             }
         }
 

@@ -74,15 +74,15 @@ namespace ZENVEFEN {
 
         public void Appear() {
             if (transform.localScale == Vector3.zero) {
-                Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", new Vector3(Vector3.one.x, Vector3.one.y, Vector3.one.z)));
+                Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", Vector3.one));
 
             } else {
-                Holoville.HOTween.HOTween.From(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)));
+                Holoville.HOTween.HOTween.From(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseOutSine).Prop("localScale", Vector3.zero));
             }
         }
 
         public void DisAppear() {
-            Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z)));
+            Holoville.HOTween.HOTween.To(transform, .5f, new Holoville.HOTween.TweenParms().Ease(Holoville.HOTween.EaseType.EaseInSine).Prop("localScale", Vector3.zero));
         }
 
         public void SetMeterTo(float percentage) {
