@@ -839,7 +839,7 @@ public class Engine : MonoBehaviour {
 		Vector3 f = Vector3.zero;
 		// z is placed 50 units in front of the camera, so positions from this land on the bubble
 		// layer.
-		f.z = (Camera.main.transform.position.z + 50) / 1;
+		f.z = Camera.main.transform.position.z + 50;
 		foreach (Transform t in _gameObject.GetComponentsInChildren<Transform>()) {
 			if(t.name == objectName){
 				f.x = t.position.x;

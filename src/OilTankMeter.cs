@@ -43,7 +43,7 @@ public class OilTankMeter : TouchHandler {
 		inited = true;
 		_transform = transform;
 		originalPosition = _transform.position;
-		oilMeter = _transform.FindChild("oil1").transform;
+		oilMeter = _transform.FindChild("oil1");
 		meterEnd = oilMeter.localPosition;
 		// The mark starts 53 units down and left of its authored spot. meterLegacy is the
 		// diagonal, 53·√2 ≈ 75.

@@ -218,7 +218,7 @@ public class WrenchTool : MonoBehaviour {
 					// Vector3.zero from the raycast means "no broken part under the pointer"; a
 					// part located exactly at the origin would therefore not be detected.
 					if (partPosition != Vector3.zero){
-						_transform.position = new Vector3(partPosition.x, partPosition.y, partPosition.z);
+						_transform.position = partPosition;
 						latestBrokenPartPosition = _transform.position;
 						mecking = true;
 						rotateStatic = false;

@@ -28,7 +28,7 @@ namespace ZENVEFEN
 			
 			// The summed segment widths are stretched by 1.3, e.g. widths 10 and 20 give a hose
 			// length of 39.
-			return length *= 1.3f;
+			return length * 1.3f;
 		}
 
 		public override Vector3 CalculateAnchorPoint(Transform[] hoseSegments)

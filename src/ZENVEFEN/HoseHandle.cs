@@ -305,7 +305,7 @@ namespace ZENVEFEN
 			}
 			
 			// Snaps to the start so the end does not rely on the tween finishing.
-			hoseHandle.transform.position = startPos;
+			hoseHandle.position = startPos;
 			
 			pickedUpHandle = false;
 			releasing = false;

@@ -266,7 +266,7 @@ public class IssueBubble : TouchHandler
 		// Either side is limited to 77 units. Example: bounds of 154 by 50 give wMax 0.5 and hMax
 		// 1, so the scale is 0.5.
 		float maxAllowed = 77;
-		float reallyBig = (float) 7777.7;
+		float reallyBig = 7777.7f;
 
 		float height = 0;
 		float widht = 0;

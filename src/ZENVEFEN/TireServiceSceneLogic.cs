@@ -33,7 +33,7 @@ namespace ZENVEFEN {
 			scrollMenu = Instantiate(Resources.Load("Inventory/MenuWheels")) as GameObject;
 			scrollMenu.transform.position += SceneManager.GetSceneOffset(SceneManager.TIRE_SCENE);
 			scrollMenu.transform.parent = tireSceneParent.transform;
-			scrollMenuScript = scrollMenu.GetComponent<InventoryScrollMenu>() as InventoryScrollMenu;
+			scrollMenuScript = scrollMenu.GetComponent<InventoryScrollMenu>();
 			scrollMenuScript.containsObjectsOfType = ZENVEFEN.InventoryItemType.Wheel;
 			
 			airPump = Instantiate(Resources.Load("TireService/AirPump")) as GameObject;
@@ -56,7 +56,7 @@ namespace ZENVEFEN {
 				scrollMenu = Instantiate(Resources.Load("Inventory/MenuWheels")) as GameObject;
 				scrollMenu.transform.position += posOffset;
 				scrollMenu.transform.parent = SceneManager.scenesParent;
-				scrollMenuScript = scrollMenu.GetComponent<InventoryScrollMenu>() as InventoryScrollMenu;
+				scrollMenuScript = scrollMenu.GetComponent<InventoryScrollMenu>();
 				scrollMenuScript.containsObjectsOfType = ZENVEFEN.InventoryItemType.Wheel;
 				
 				airPump = Instantiate(Resources.Load("TireService/AirPump")) as GameObject;
