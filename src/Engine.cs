@@ -192,9 +192,7 @@ public class Engine : MonoBehaviour {
     }
 	
     private GameObject CreateEngineJunkIssueBubble() {
-        GameObject g = (GameObject)Instantiate(Resources.Load("IssueBubbles/JunkIssueBubble"));
-		
-        return g;
+        return (GameObject)Instantiate(Resources.Load("IssueBubbles/JunkIssueBubble"));
 	}
 	
 	private void SetGameObjectsInThisCloseToCamera(List<GameObject> gList) {
@@ -855,9 +853,8 @@ public class Engine : MonoBehaviour {
         // back.
         for (int i = 0; i < g.transform.GetChildCount(); i++) {
             Transform t = g.transform.GetChild(i);
-            BoxCollider c;
             if(t.gameObject.GetComponent<BoxCollider>() == null) {
-                c = t.gameObject.AddComponent<BoxCollider>();
+                t.gameObject.AddComponent<BoxCollider>();
             }
             
 			BoxCollider c1 = t.gameObject.GetComponent<BoxCollider>();
@@ -1356,8 +1353,6 @@ public class Engine : MonoBehaviour {
             EngineJunk j = newJunk.AddComponent<EngineJunk>();
 			j.myEngineIssueBubble = CreateEngineJunkIssueBubble();
 			j.myEngineIssueBubble.transform.position = newJunk.transform.position;
-			Vector3 p = j.myEngineIssueBubble.transform.position;
-			j.myEngineIssueBubble.transform.position = p;
 			engineIssueBubbles.Add(j.myEngineIssueBubble);
 			j.myEngineIssueBubble.transform.parent = newJunk.transform;
 			// This removal keeps index 0 pointing at the name for the next position.

@@ -943,8 +943,7 @@ public class EnginePart : MonoBehaviour
 		// Maps scale MIN_SCALE..MAX_SCALE to 0..1. For example, scale 0.925 gives (0.925 - 0.6) /
 		// 0.65 = 0.5.
 		float maxVal = MAX_SCALE - MIN_SCALE;
-		float angInfVal = (transform.localScale.x - MIN_SCALE) / maxVal;
-		return angInfVal;
+		return (transform.localScale.x - MIN_SCALE) / maxVal;
 	}
 
 	/// <summary>

@@ -71,8 +71,7 @@ public class OilTankMeter : TouchHandler {
 		
 		// A full tank moves the mark only half the diagonal. At 1.0 it sits 26.5 units along x and
 		// y from meterStart.
-		Vector3 yo = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
-		oilMeter.transform.localPosition = yo;
+		oilMeter.localPosition = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
 		
 		
 	}
@@ -93,8 +92,7 @@ public class OilTankMeter : TouchHandler {
 		if(oilTankAmount > 1.001f){
 			oilTankAmount = 1f;		
 		}
-		Vector3 yo = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
-		oilMeter.transform.localPosition = yo;
+		oilMeter.localPosition = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
 	}
 	
 	void Update() {

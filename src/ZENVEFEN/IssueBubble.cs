@@ -302,8 +302,7 @@ public class IssueBubble : TouchHandler
 			max = wMax;
 		}
 		
-		Vector3 scale = new Vector3(max,max,1);
-		g.transform.localScale = scale;
+		g.transform.localScale = new Vector3(max,max,1);
 		
 	}
 	private void SetRenderingOnThums(bool boolean){

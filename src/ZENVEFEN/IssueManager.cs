@@ -167,7 +167,7 @@ namespace ZENVEFEN
 		/// </summary>
 		static List<MajorIssueType> GetMajorIssuesTypeList()
 		{
-			List<MajorIssueType> _allTypeList = new List<MajorIssueType>{
+			return new List<MajorIssueType>{
 				MajorIssueType.OutOfPowerOrGassoling,
 				MajorIssueType.EngineRoomTroubles,
 				MajorIssueType.OutOfAirBackTire,
@@ -176,8 +176,6 @@ namespace ZENVEFEN
 				MajorIssueType.PaintJobb,
 				MajorIssueType.CarWash
 			};
-			
-			return _allTypeList;
 		}
 
 		/// <summary>
@@ -186,7 +184,7 @@ namespace ZENVEFEN
 		/// </summary>
 		static List<IssueType> EngineTroubleIssues()
 		{
-			List<IssueType> _engineIssuesList = new List<IssueType>{
+			return new List<IssueType>{
 				IssueType.LowOnMotorOil,
 				IssueType.LowOnWindshieldWasherFluid,
 				IssueType.LowOnCoolingFluid,
@@ -195,7 +193,6 @@ namespace ZENVEFEN
 				IssueType.BrokenFanBelt,
 				IssueType.JunkStuckInEngine
 			};
-			return _engineIssuesList;
 		}
 
 		public static void SetCurrentIssues(List<Issue> issuesList, List<MajorIssue> majorIssuesList)
@@ -735,9 +732,7 @@ namespace ZENVEFEN
 								{
 									if(_majorIssue.isFixed)
 									{		
-										MajorIssue _MajorIssueBeingFixedNow = _majorIssue;
-										
-										IssueBubble _issueBubble = Settings.currentCar.OnIssueFixed(_MajorIssueBeingFixedNow.type);
+										IssueBubble _issueBubble = Settings.currentCar.OnIssueFixed(_majorIssue.type);
 										Settings.gameController.ThrowCustomerReactionEvent(CustomerReactionEvent.Happy, 0.5f);
 										Settings.gameController.ThrowCharacterReactionEvent(CharacterReactionEvent.Happy, 0.75f);
 										
@@ -907,9 +902,7 @@ namespace ZENVEFEN
 		/// </summary>
 		static MajorIssue CreateMajorIssue(MajorIssueType _type, List<Issue> _issues, bool _isFixed, bool _isCustomerIssue = false, string _addOnName = "")
 		{
-			MajorIssue newMajorIssue = new MajorIssue(){isCustomerIssue = _isCustomerIssue, type = _type, issues = _issues, isFixed = _isFixed, addonName = _addOnName};
-				
-			return newMajorIssue;
+			return new MajorIssue(){isCustomerIssue = _isCustomerIssue, type = _type, issues = _issues, isFixed = _isFixed, addonName = _addOnName};
 		}
 
 		public static void Reset()
