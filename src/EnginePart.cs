@@ -6,7 +6,7 @@ using ZENVEFEN;
 public class EnginePart : MonoBehaviour
 {
 	public const float PARTICLE_Z = 305.212f;
-	private float forceFullPlacementOfParticleSystemZ = -SceneManager.SCENES_OFFSET_VERTICAL - 305.212f;
+	private float forceFullPlacementOfParticleSystemZ = -SceneManager.SCENES_OFFSET_VERTICAL - PARTICLE_Z;
 
 	private Transform duplicatedToFront;
 	private Transform particleTransform;
