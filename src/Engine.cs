@@ -358,15 +358,15 @@ public class Engine : MonoBehaviour {
 	
 	private Transform GetACenterdTransformByName(GameObject g, string name) {
 		
-		Transform spline = null;
+		Transform centerTransform = null;
 		foreach(Transform t in g.GetComponentsInChildren<Transform>()) {
 			if(t.name.Equals(name)){
-				spline = t;
+				centerTransform = t;
 				break;
 			}
 		}
 
-		return spline;
+		return centerTransform;
 	}
 	
 	private IEnumerator IndicateIssueAndRemove(GameObject g, string particleBurstName) {

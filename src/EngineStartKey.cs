@@ -160,10 +160,10 @@ public class EngineStartKey : TouchHandler {
 			return false;
 		}
 		else{
-			float running = SoundManager.Instance.PlaySound(Settings.currentCar.carEngine.GetStartSound(), false, 1f);
+			float startSoundLength = SoundManager.Instance.PlaySound(Settings.currentCar.carEngine.GetStartSound(), false, 1f);
 			// PlaySound returns the start clip's length, so the running loop begins when the start
 			// sound ends.
-			StartCoroutine("PlayEngineRunningSound", running);
+			StartCoroutine("PlayEngineRunningSound", startSoundLength);
 			
 			if(engine.engineReallyIsBroken){
 				engine.DoubleShakeEngineDependingOnIssueState();

@@ -379,15 +379,15 @@ public class WrenchTool : MonoBehaviour {
 	/// </summary>
 	private Vector3 GetBrokenPartTransformIfAboveIt(Vector3 position){
 		
-		Vector3 tr_form = Vector3.zero;
+		Vector3 partPosition = Vector3.zero;
 		
-		Ray rah = Camera.main.ScreenPointToRay(position);
-		RaycastHit[] rh = Physics.RaycastAll(rah, 1000f);
+		Ray ray = Camera.main.ScreenPointToRay(position);
+		RaycastHit[] rh = Physics.RaycastAll(ray, 1000f);
 		
 		if (engine.brokenFan){
 			foreach (RaycastHit r in rh){
 				if (r.collider.gameObject.name.Contains("FanWrenchLocation")){
-					tr_form = r.collider.transform.position;
+					partPosition = r.collider.transform.position;
 					latestMeckingPartName = "fan";
 					break;
 				}
@@ -397,14 +397,14 @@ public class WrenchTool : MonoBehaviour {
 		if (engine.brokenEngine){
 			foreach (RaycastHit r in rh){
 				if (r.collider.gameObject.name.Contains("EngineWrenchLocation")){
-					tr_form = r.collider.transform.position;
+					partPosition = r.collider.transform.position;
 					latestMeckingPartName = "engine";
 					break;
 				}
 			}
 		}
 		
-		return tr_form;
+		return partPosition;
 		
 	}
 	
@@ -416,11 +416,11 @@ public class WrenchTool : MonoBehaviour {
 		SoundManager.Instance.StopSound("Motorrummet/Skiftnyckel");
 		collider.enabled = false;
 		SetCollidersTo(false);
-		Vector3 burk = transform.position;
-		burk.y = -2000;
+		Vector3 pos = transform.position;
+		pos.y = -2000;
 		
 		iTween.MoveTo(gameObject, iTween.Hash(
-			"position", burk,
+			"position", pos,
 			"time", 1.337f,
 			"easetype", iTween.EaseType.easeInSine,
 			"oncomplete", "End"));
@@ -461,18 +461,18 @@ public class WrenchTool : MonoBehaviour {
 	/// prefab. The name is copied onto the clone to keep the path stable for the next respawn.
 	/// </summary>
 	private void CreateNewOriginalInstance(){
-		GameObject WRENCHPREFAB_INSTANCE =(GameObject) Instantiate(Resources.Load("EngineScene/FinishedPrefabs/" + gameObject.name));
-		WRENCHPREFAB_INSTANCE.name = gameObject.name;
-		WRENCHPREFAB_INSTANCE.transform.position = originalPosition;
-		WRENCHPREFAB_INSTANCE.transform.parent = toolBoxTransform;
-		WRENCHPREFAB_INSTANCE.transform.localPosition = originalLocalPosition;
+		GameObject newInstance =(GameObject) Instantiate(Resources.Load("EngineScene/FinishedPrefabs/" + gameObject.name));
+		newInstance.name = gameObject.name;
+		newInstance.transform.position = originalPosition;
+		newInstance.transform.parent = toolBoxTransform;
+		newInstance.transform.localPosition = originalLocalPosition;
 
-		vector3UsedToSmoothLerpingToOriginalPosition = WRENCHPREFAB_INSTANCE.transform.position;
-		localVector3UsedToSmoothLerpingToOriginalPosition = WRENCHPREFAB_INSTANCE.transform.localPosition;
-		WRENCHPREFAB_INSTANCE.GetComponent<WrenchTool>().SetVector3UsedToSmoothLerpToOriginalPosition(vector3UsedToSmoothLerpingToOriginalPosition, localVector3UsedToSmoothLerpingToOriginalPosition);
-		WRENCHPREFAB_INSTANCE.GetComponent<WrenchTool>().issueStr = issueStr;
-		WRENCHPREFAB_INSTANCE.GetComponent<WrenchTool>().issueStr2 = issueStr2;
-		LerpSmothlyToThisPosition(WRENCHPREFAB_INSTANCE.transform);
+		vector3UsedToSmoothLerpingToOriginalPosition = newInstance.transform.position;
+		localVector3UsedToSmoothLerpingToOriginalPosition = newInstance.transform.localPosition;
+		newInstance.GetComponent<WrenchTool>().SetVector3UsedToSmoothLerpToOriginalPosition(vector3UsedToSmoothLerpingToOriginalPosition, localVector3UsedToSmoothLerpingToOriginalPosition);
+		newInstance.GetComponent<WrenchTool>().issueStr = issueStr;
+		newInstance.GetComponent<WrenchTool>().issueStr2 = issueStr2;
+		LerpSmothlyToThisPosition(newInstance.transform);
 	}
 	
 	public void LerpSmothlyToThisPosition(Transform theNewInstance){
