@@ -45,9 +45,9 @@ public class ElectricityPump : Pump
 		// Sound
 		SoundManager.Instance.PlaySound("Pumpstationen/El_tanka", true);
 		
-		GameObject fuelTank = Instantiate(Resources.Load("PumpingStation/BatteryChargeMeter")) as GameObject;
-		fuelTank.transform.position = GetBatteryChargeMeterPosition();
-		batteryMeter = fuelTank.GetComponent<BatteryChargeMeter>();
+		GameObject batteryMeterObject = Instantiate(Resources.Load("PumpingStation/BatteryChargeMeter")) as GameObject;
+		batteryMeterObject.transform.position = GetBatteryChargeMeterPosition();
+		batteryMeter = batteryMeterObject.GetComponent<BatteryChargeMeter>();
 		batteryMeter.SetStartValue(Settings.currentCar.GetBatteryCharge());
 		// The flag is cleared per docking, so each session can report the low charge fix at most
 		// once and blocks the happy reaction.

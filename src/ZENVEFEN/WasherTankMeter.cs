@@ -58,10 +58,10 @@ public class WasherTankMeter : MonoBehaviour
 	}	
 	
 	public void UpdateMeter(float toPercentage) {
-		float smoothTime = 0.5f;
+		float textureMoveSpeed = 0.5f;
 		// Drift advances by frame time, so it moves only on frames where UpdateMeter is called.
-		currentTextureOffsetX1 += smoothTime * Time.smoothDeltaTime;
-		currentTextureOffsetX2 -= smoothTime * Time.smoothDeltaTime;
+		currentTextureOffsetX1 += textureMoveSpeed * Time.smoothDeltaTime;
+		currentTextureOffsetX2 -= textureMoveSpeed * Time.smoothDeltaTime;
 		
 		SetMeterTo(toPercentage);
 		// IsAtMax needs exact float equality, which only holds when percentage is exactly 1.
