@@ -192,9 +192,7 @@ public class Engine : MonoBehaviour {
     }
 	
     private GameObject CreateEngineJunkIssueBubble() {
-        GameObject g = (GameObject)Instantiate(Resources.Load("IssueBubbles/JunkIssueBubble"));
-		
-        return g;
+        return (GameObject)Instantiate(Resources.Load("IssueBubbles/JunkIssueBubble"));
 	}
 	
 	private void SetGameObjectsInThisCloseToCamera(List<GameObject> gList) {
@@ -360,15 +358,15 @@ public class Engine : MonoBehaviour {
 	
 	private Transform GetACenterdTransformByName(GameObject g, string name) {
 		
-		Transform spline = null;
+		Transform centerTransform = null;
 		foreach(Transform t in g.GetComponentsInChildren<Transform>()) {
 			if(t.name.Equals(name)){
-				spline = t;
+				centerTransform = t;
 				break;
 			}
 		}
 
-		return spline;
+		return centerTransform;
 	}
 	
 	private IEnumerator IndicateIssueAndRemove(GameObject g, string particleBurstName) {
@@ -839,7 +837,7 @@ public class Engine : MonoBehaviour {
 		Vector3 f = Vector3.zero;
 		// z is placed 50 units in front of the camera, so positions from this land on the bubble
 		// layer.
-		f.z = (Camera.main.transform.position.z + 50) / 1;
+		f.z = Camera.main.transform.position.z + 50;
 		foreach (Transform t in _gameObject.GetComponentsInChildren<Transform>()) {
 			if(t.name == objectName){
 				f.x = t.position.x;
@@ -855,9 +853,8 @@ public class Engine : MonoBehaviour {
         // back.
         for (int i = 0; i < g.transform.GetChildCount(); i++) {
             Transform t = g.transform.GetChild(i);
-            BoxCollider c;
             if(t.gameObject.GetComponent<BoxCollider>() == null) {
-                c = t.gameObject.AddComponent<BoxCollider>();
+                t.gameObject.AddComponent<BoxCollider>();
             }
             
 			BoxCollider c1 = t.gameObject.GetComponent<BoxCollider>();
@@ -1356,8 +1353,6 @@ public class Engine : MonoBehaviour {
             EngineJunk j = newJunk.AddComponent<EngineJunk>();
 			j.myEngineIssueBubble = CreateEngineJunkIssueBubble();
 			j.myEngineIssueBubble.transform.position = newJunk.transform.position;
-			Vector3 p = j.myEngineIssueBubble.transform.position;
-			j.myEngineIssueBubble.transform.position = p;
 			engineIssueBubbles.Add(j.myEngineIssueBubble);
 			j.myEngineIssueBubble.transform.parent = newJunk.transform;
 			// This removal keeps index 0 pointing at the name for the next position.

@@ -43,7 +43,7 @@ public class OilTankMeter : TouchHandler {
 		inited = true;
 		_transform = transform;
 		originalPosition = _transform.position;
-		oilMeter = _transform.FindChild("oil1").transform;
+		oilMeter = _transform.FindChild("oil1");
 		meterEnd = oilMeter.localPosition;
 		// The mark starts 53 units down and left of its authored spot. meterLegacy is the
 		// diagonal, 53·√2 ≈ 75.
@@ -71,8 +71,7 @@ public class OilTankMeter : TouchHandler {
 		
 		// A full tank moves the mark only half the diagonal. At 1.0 it sits 26.5 units along x and
 		// y from meterStart.
-		Vector3 yo = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
-		oilMeter.transform.localPosition = yo;
+		oilMeter.localPosition = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
 		
 		
 	}
@@ -93,8 +92,7 @@ public class OilTankMeter : TouchHandler {
 		if(oilTankAmount > 1.001f){
 			oilTankAmount = 1f;		
 		}
-		Vector3 yo = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
-		oilMeter.transform.localPosition = yo;
+		oilMeter.localPosition = new Vector3(meterStart.x + (meterLegacy * .5f) * oilTankAmount, meterStart.y + (meterLegacy * .5f) * oilTankAmount, meterStart.z);
 	}
 	
 	void Update() {
