@@ -185,14 +185,14 @@ new Product("eightFAN",9,false,true),
     /// </summary>
     private void SaveDataToPlayerPrefs()
     {
-        string dataafasf = string.Empty;
-        foreach (Product asfsaf in currentProductData)
+        string savedData = string.Empty;
+        foreach (Product product in currentProductData)
         {
             // bool.ToString gives "True"/"False", which is what LoadFromPlayerPrefs compares
             // against.
-            dataafasf += "[" + asfsaf.prefabPartName + "," + asfsaf.price + "," + asfsaf.owned + "]";
+            savedData += "[" + product.prefabPartName + "," + product.price + "," + product.owned + "]";
         }
-        PlayerPrefs.SetString("BonusKatalogData", dataafasf);
+        PlayerPrefs.SetString("BonusKatalogData", savedData);
     }
 
     private void SaveMoneyTpPlayerPrefs()
@@ -203,7 +203,7 @@ new Product("eightFAN",9,false,true),
     private Product[] LoadFromPlayerPrefs()
     {
         Product[] array = null;
-        List<string> kakakakakakakhr = new List<string>();
+        List<string> entries = new List<string>();
 
         // An unset key returns an empty string, which is treated as "never saved".
         string loadedData = PlayerPrefs.GetString("BonusKatalogData");
@@ -221,16 +221,16 @@ new Product("eightFAN",9,false,true),
                 // Replace strips every copy of this block, so two identical entries would collapse
                 // into one.
                 loadedData = loadedData.Replace(data, string.Empty);
-                kakakakakakakhr.Add(data);
+                entries.Add(data);
             }
 
-            array = new Product[kakakakakakakhr.Count];
+            array = new Product[entries.Count];
             int j = 0;
-            foreach (string datan in kakakakakakakhr)
+            foreach (string entry in entries)
             {
-                string prefabPartName = datan.Split(",".ToCharArray())[0].ToString().Replace("[", string.Empty);
-                int price = int.Parse(datan.Split(",".ToCharArray())[1]);
-                bool owned = datan.Split(",".ToCharArray())[2].ToString().Replace("]", string.Empty).Equals("True") ? true : false;
+                string prefabPartName = entry.Split(",".ToCharArray())[0].ToString().Replace("[", string.Empty);
+                int price = int.Parse(entry.Split(",".ToCharArray())[1]);
+                bool owned = entry.Split(",".ToCharArray())[2].ToString().Replace("]", string.Empty).Equals("True") ? true : false;
                 // Every loaded product comes back available, since availability is not saved.
                 array[j] = new Product(prefabPartName, price, owned,true);
                 j++;
