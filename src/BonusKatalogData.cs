@@ -228,9 +228,9 @@ new Product("eightFAN",9,false,true),
             int j = 0;
             foreach (string entry in entries)
             {
-                string prefabPartName = entry.Split(",".ToCharArray())[0].ToString().Replace("[", string.Empty);
+                string prefabPartName = entry.Split(",".ToCharArray())[0].Replace("[", string.Empty);
                 int price = int.Parse(entry.Split(",".ToCharArray())[1]);
-                bool owned = entry.Split(",".ToCharArray())[2].ToString().Replace("]", string.Empty).Equals("True") ? true : false;
+                bool owned = entry.Split(",".ToCharArray())[2].Replace("]", string.Empty).Equals("True");
                 // Every loaded product comes back available, since availability is not saved.
                 array[j] = new Product(prefabPartName, price, owned,true);
                 j++;
