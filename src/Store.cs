@@ -67,12 +67,12 @@ public class Store : MonoBehaviour {
 		    
 		}
 		
-		bool Jumpasshaaravatsaa =  false;
+		bool useFirstMaterial =  false;
 		//Make objects
 		for(int i = 0; i < vecList.Count; i ++){
 			// Flipping on every slice alternates the two materials, giving 30 slices of each out
 			// of 60.
-			Jumpasshaaravatsaa = !Jumpasshaaravatsaa;
+			useFirstMaterial = !useFirstMaterial;
 			// The last slice closes the ring back to the first point.
 			if(i + 1 == vecList.Count){
 				list.Add( CreatePolygonGameObject(vecList[i], vecList[0], center));
@@ -83,7 +83,7 @@ public class Store : MonoBehaviour {
 					}
 			// String concatenation runs left to right, so index 0 is named "pice01", not "pice1".
 			list[i].name = "pice" + i+1;
-			if(Jumpasshaaravatsaa){
+			if(useFirstMaterial){
 				list[i].renderer.material = circleMaterial1;
 				} else {list[i].renderer.material = circleMaterial2;}
 		}
@@ -351,26 +351,26 @@ public class Store : MonoBehaviour {
 		// The step is fixed from the frame time at start, so the fade only lasts about the given
 		// duration while the frame rate stays steady.
 		float strenght = Time.smoothDeltaTime/durration;
-		Color coElequent = r.material.color;
-		coElequent.a = 0f;
-		r.material.SetColor("_Color", coElequent);
+		Color startColor = r.material.color;
+		startColor.a = 0f;
+		r.material.SetColor("_Color", startColor);
 		
-		Material coElequentMaterial = null;
+		Material targetMaterial = null;
 		// Instanced renderer materials carry "(Instance)" in their name, hence Contains rather
 		// than equality; anything not matching material 1 fades toward material 2's alpha.
 		if(r.material.name.Contains(circleMaterial1.name)){
-			coElequentMaterial = circleMaterial1;
+			targetMaterial = circleMaterial1;
 			} else {
-				coElequentMaterial = circleMaterial2;
+				targetMaterial = circleMaterial2;
 				}
 		
 		// Ends at the shared material's alpha, so rays fade in to the configured transparency, not
 		// to 1.
-		while(r.material.color.a < coElequentMaterial.color.a){
+		while(r.material.color.a < targetMaterial.color.a){
 			Color current = r.material.color;
 			
-			if(current.a + strenght > coElequentMaterial.color.a){
-				current.a = coElequentMaterial.color.a;
+			if(current.a + strenght > targetMaterial.color.a){
+				current.a = targetMaterial.color.a;
 				} else {
 			
 					current.a += strenght;
@@ -386,10 +386,10 @@ public class Store : MonoBehaviour {
 	IEnumerator FadeOutColorsInDurration(Renderer r, float durration){
 		
 		float strenght = Time.smoothDeltaTime/durration;
-		Color coElequent = r.material.color;
+		Color startColor = r.material.color;
 		// Alpha is forced to 1 first, so the fade always begins from full opacity.
-		coElequent.a = 1f;
-		r.material.SetColor("_Color", coElequent);
+		startColor.a = 1f;
+		r.material.SetColor("_Color", startColor);
 		
 		
 		// The null check ends the loop once the rays are destroyed 0.777 s after fading starts.
@@ -654,13 +654,13 @@ public class Store : MonoBehaviour {
 	
 	void CalcSizeDependingOnCollider(GameObject g, Product product){
 		
-		float hPattern 	= 7777.7f;
+		float sentinel 	= 7777.7f;
 		float yValue	= 0f;
 		float xValue	= 0f;
-		float xPlacement= hPattern;
-		float xPlacement2= -hPattern;
-		float yPlacement = hPattern;
-		float yPlacement2 = -hPattern;
+		float xPlacement= sentinel;
+		float xPlacement2= -sentinel;
+		float yPlacement = sentinel;
+		float yPlacement2 = -sentinel;
 		
 		// For an existing BoxCollider the bounds are used as is; other colliders are swapped for a
 		// 150 by 150 box.
