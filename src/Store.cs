@@ -134,7 +134,7 @@ public class Store : MonoBehaviour {
 	GameObject SetToCurrentProductState(string str){
 	
 		GameObject g = ChangeBoxCover(str);
-		Product p = SetCurrentProductItem(str);
+		Product p = GetCurrentProductItem(str);
 		
 		// A null product means every part of that category is owned, so the box stays empty.
 		if(p != null){
@@ -176,7 +176,7 @@ public class Store : MonoBehaviour {
 			// same box and category again.
 			GameObject g = ChangeBoxCover(gobj.name);
 			// g.name is the category passed in, e.g. "Wheel", used as the product type key.
-			Product p = SetCurrentProductItem(g.name);
+			Product p = GetCurrentProductItem(g.name);
 			
 			if(p != null){
 				SetupProductForContainer(g, p);
@@ -242,7 +242,7 @@ public class Store : MonoBehaviour {
 		}
 	
 	
-	Product SetCurrentProductItem(string str){
+	Product GetCurrentProductItem(string str){
 		Product p = Database.bonusKatalogData.GetCurrentUnOwnedProductByType(str);	
 		return p;
 		}
