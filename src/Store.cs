@@ -243,8 +243,7 @@ public class Store : MonoBehaviour {
 	
 	
 	Product GetCurrentProductItem(string str){
-		Product p = Database.bonusKatalogData.GetCurrentUnOwnedProductByType(str);	
-		return p;
+		return Database.bonusKatalogData.GetCurrentUnOwnedProductByType(str);
 		}
 	
 	
@@ -304,15 +303,14 @@ public class Store : MonoBehaviour {
 	IEnumerator CreateRaysAndEnlargeThemRotatinglyAfterSomeTime(GameObject objectBought, float delay){
 		List<GameObject> garbageObjects = new List<GameObject>();
 	
-		GameObject buyObj 		 	= objectBought;
-		garbageObjects.Add( buyObj );
+		garbageObjects.Add( objectBought );
 		
-		Vector3 newPositionInfrontOfCammera = buyObj.transform.position;
+		Vector3 newPositionInfrontOfCammera = objectBought.transform.position;
 		newPositionInfrontOfCammera.z = Camera.main.transform.position.z + 10;
 		
-		buyObj.transform.position = newPositionInfrontOfCammera;
+		objectBought.transform.position = newPositionInfrontOfCammera;
 		newPositionInfrontOfCammera.y = 0;
-		HOTween.To(buyObj.transform, delay, new TweenParms().Ease(EaseType.EaseOutSine).Prop("position", newPositionInfrontOfCammera));
+		HOTween.To(objectBought.transform, delay, new TweenParms().Ease(EaseType.EaseOutSine).Prop("position", newPositionInfrontOfCammera));
 		yield return new WaitForSeconds(delay);
 		newPositionInfrontOfCammera.z = newPositionInfrontOfCammera.z + 10;
 		
@@ -325,7 +323,7 @@ public class Store : MonoBehaviour {
 		
 		
 		StartCoroutine(RotateObject(rays));
-		StartCoroutine(BounceObject(buyObj));
+		StartCoroutine(BounceObject(objectBought));
 		StartCoroutine(EndYouBoughtItemFestivities(garbageObjects, 3.8f, rays));
 		
 	}
