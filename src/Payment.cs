@@ -142,16 +142,16 @@ public class Payment : MonoBehaviour {
 		
 		// Only the first child is moved, so its sway adds to the parent's straight flight without
 		// interfering with it.
-		GameObject thisMeA = gParent.transform.GetChild(0).gameObject;
+		GameObject swayChild = gParent.transform.GetChild(0).gameObject;
 
 		Vector3 put = curvePoint;
 
 		// Out to curvePoint in the first half of the flight and back to zero in the second half,
 		// giving a curved path.
-		HOTween.To(thisMeA.transform, duration * .5f, new TweenParms()
+		HOTween.To(swayChild.transform, duration * .5f, new TweenParms()
 		          				.Ease(EaseType.EaseOutCirc)
 		                        .Prop("localPosition", put)
-		                                            .OnComplete(Sway2, thisMeA, duration));
+		                                            .OnComplete(Sway2, swayChild, duration));
 	}
 	
 	void Sway2(TweenEvent e){
