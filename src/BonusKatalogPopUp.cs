@@ -195,7 +195,7 @@ public class BonusKatalogPopUp : TouchHandler
 	/// </summary>
 	private void UnPress(TweenEvent e)
 	{
-		GameObject g = (e.parms as object[])[0] as GameObject;
+		GameObject g = e.parms[0] as GameObject;
 		Logic(g);
 		
 		HOTween.To(g.transform, 0.337f, new TweenParms().Ease(EaseType.EaseOutExpo).Prop("localScale", Vector3.one).OnComplete(UnShow, false));
@@ -203,7 +203,7 @@ public class BonusKatalogPopUp : TouchHandler
 	
 	private void UnShow(TweenEvent e)
 	{
-		bool boolean = (bool)(e.parms as object[])[0];
+		bool boolean = (bool)e.parms[0];
 		ShowPopUp(boolean);
 	}
 	

@@ -17,8 +17,8 @@ public class Timer : MonoBehaviour {
 	
 	void Start () {		
 		GameObject numbers = gameObject.GetChildByName("Numbers");
-		secondsText = numbers.GetChildByName("SecondsText").GetComponent<TextMesh>() as TextMesh;
-		deciSecondsText = numbers.GetChildByName("DecisecondsText").GetComponent<TextMesh>() as TextMesh;
+		secondsText = numbers.GetChildByName("SecondsText").GetComponent<TextMesh>();
+		deciSecondsText = numbers.GetChildByName("DecisecondsText").GetComponent<TextMesh>();
 
 		RaceManager.instance.onRacingEvent += new RaceManager.OnRacingEvent(OnRacingEvent);
 		
