@@ -73,15 +73,15 @@ public class Timer : MonoBehaviour {
 		// Tenths digit: e.g. 12.37 gives 123 - 120 = 3.
 		int deciSeconds = (int)(elapsedTime* 10) - 10 * (int)(elapsedTime);
 		
-		string node = string.Empty;		
+		string timeString = string.Empty;		
 		
 		if(seconds < 10) {
-			node = "0";
+			timeString = "0";
 		} 		
-		node = node + seconds + ":";
-		node = node + deciSeconds;
+		timeString = timeString + seconds + ":";
+		timeString = timeString + deciSeconds;
 		
-		return node;		
+		return timeString;		
 	}
 	
 	IEnumerator TimingRoutine() {
