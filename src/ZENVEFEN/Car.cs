@@ -1162,7 +1162,7 @@ namespace ZENVEFEN {
 		public void SaveAllCustomCarData() {
 			SaveCarData();
 			SaveCustomCarAddonsData();
-			// The texture is saved under index carNr-1, matching the one-based custom car numbers.
+			// The texture is saved under the custom car number minus one, as the numbers start at 1.
 			SaveCustomCarTexture();
 		}
 		
